@@ -1,0 +1,70 @@
+using System;
+using System.Drawing;
+using BluetoothMicrophone;
+
+namespace BioTagger
+{
+    class MicDataLoader : AsyncDataLoader
+    {
+
+        #region public properties
+
+        #endregion
+
+        #region constructor
+        /// <summary>
+        /// No draw options are given. The colour ranges are fixed in Draw.
+        /// </summary>
+        public MicDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
+            : base(BioTagger.DeviceConfig.DeviceType.MIC, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+        {
+        }
+        #endregion
+
+        protected override void CreateDataList() { }
+
+        public override void Draw(System.Drawing.Bitmap bitmap, DateTime begin, DateTime end)
+        {
+            // 先頭データと表示情報を重ねるので、表示時間より時間を長く取ってデータを参照
+
+            DeviceData[] lst = GetData(begin.AddMinutes(-1), end);
+
+            // prepare DrawingContext
+            lock (bitmap)
+            {
+                using (var g = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    // Band values are coloured on a -25 to 20 range. The 0 to 100 map is used only
+                    // for index 12.
+                    HeatmapUtility heatmapRng = new HeatmapUtility(-25, 20);
+                    HeatmapUtility heatmapDB = new HeatmapUtility(0, 100);
+
+                    Single width = (Single)bitmap.Width;
+                    Single height = (Single)bitmap.Height;
+                    Single fromX, toX, fromY, toY;
+
+                    // データポイント
+                    for (Int32 progress = 0; progress < lst.Length; progress++)
+                    {
+                        MicData item = (MicData)lst[progress];
+
+                        fromX = width * DateTimeUtils.GetRateFromDateTime(item.dt, begin, end);
+                        // Each frame is drawn 3 seconds wide.
+                        toX = width * DateTimeUtils.GetRateFromDateTime(item.dt.AddMilliseconds(3000), begin, end);
+
+                        // Only the first 12 values are drawn, so idx never reaches 12 and the
+                        // second colour map is never used. Row height divides by the value count,
+                        // so a 13-value frame leaves the bottom 1/13 empty.
+                        for (Int32 idx = 0; idx < 12; idx++)
+                        {
+                            Color color = idx != 12 ? heatmapRng.GetColor(item.values[idx]) : heatmapDB.GetColor(item.values[idx]);
+                            fromY = ((Single)idx / (Single)item.values.Length) * height;
+                            toY = ((Single)(idx + 1) / (Single)item.values.Length) * height;
+                            g.FillRectangle(new SolidBrush(color), fromX, fromY, toX - fromX, toY - fromY);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
