@@ -15,7 +15,7 @@ namespace BioTagger
 
         #region constructor
         public AccDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.ACC, type, animalTag, loggerId, loggerTag, new String[] { "16G", "12G", "8G", "4G", "2G" }, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.ACC, type, animalTag, loggerId, loggerTag, new String[] { "16G", "12G", "8G", "4G", "2G" }, duplicateAnimalTags)
         {
             this.AccType = "raw";
             this.MeanWindowSize = 0;

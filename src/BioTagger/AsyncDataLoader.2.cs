@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
-using EGIS.Controls;
-using EGIS.ShapeFileLib;
 
 
 namespace BioTagger

@@ -23,6 +23,8 @@ namespace BioTagger
             return (maxValue - value) / maxValue * (height - 1);
         }
 
+        protected override void CreateDataList() { }
+
         public override void Draw(System.Drawing.Bitmap bitmap, DateTime begin, DateTime end)
         {
             DeviceData[] dd = this.GetData(begin, end);

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using BioTagger.BioSensorTag;
 using System.Data.SQLite;
-using EGIS.ShapeFileLib;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
 using System.Drawing.Imaging;

@@ -14,6 +14,9 @@ namespace BioTagger
             : base(DeviceConfig.DeviceType.WIFI, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
+
+        protected override void CreateDataList() { }
+
         public override void Draw(Bitmap bitmap, DateTime begin, DateTime end)
         {
             // 그릴 영역 이전 1분부터 데이터를 불러옴.

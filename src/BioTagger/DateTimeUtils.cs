@@ -2,7 +2,7 @@ using System;
 
 namespace BioTagger
 {
-    class DateTimeUtils
+    static class DateTimeUtils
     {
         public static String ISO8601_format = "yyyy-MM-ddTHH:mm:ss.fffZ";
 
@@ -68,7 +68,7 @@ namespace BioTagger
         /// </summary>
         /// <param name="utcString"></param>
         /// <returns></returns>
-        public static DateTime UtcStringToUtcDatetime(String utcString)
+        public static DateTime UtcStringToUtcDatetime(this String utcString)
         {
             // A string without a zone is read as local time before it is converted to UTC.
             return DateTime.Parse(utcString).ToUniversalTime();

@@ -14,7 +14,7 @@ namespace BioTagger
         /// 4096.
         /// </summary>
         public EmfDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.BATTERY, type, animalTag, loggerId, loggerTag, new String[] { "4096", "2048", "1024", "512", "64" }, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.BATTERY, type, animalTag, loggerId, loggerTag, new String[] { "4096", "2048", "1024", "512", "64" }, duplicateAnimalTags)
         {
         }
         #endregion

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Text;
 using System.Windows.Forms;
-using BioLib;
 using WindowsFormExtensions;
 using System.Diagnostics;
 

@@ -654,6 +654,12 @@ namespace BioTagger
                     parseThread.Start();
                     progress_form.StartPosition = FormStartPosition.CenterParent;
                     progress_form.ShowDialog();
+                    abort = csvParser.abort;
+                    rollbackFileList = csvParser.rollbackFileList;
+                    if (csvParser.error != null)
+                    {
+                        throw csvParser.error;
+                    }
                 }
 
                 if (abort)

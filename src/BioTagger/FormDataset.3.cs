@@ -8,8 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using BioTagger.IMUDataImport;
-using BioTagger.Properties;
 
 namespace BioTagger
 {
@@ -616,30 +614,31 @@ namespace BioTagger
 
                                         progress_form.progressBar1.Value = 0;
                                         progress_form.progressLabel.Text = "0 %";
-                                        bool running = true;
-
-                                        // set up progress bar in separate thread
-                                        Thread progressBarThread = new Thread(
-                                            delegate ()
+                                        var worker = new AnimalDeleteWorker
+                                        {
+                                            running = true,
+                                            progressScope = new AnimalDeleteProgressScope
                                             {
-                                                while (running)
+                                                progress_form = progress_form,
+                                                formScope = new AnimalDeleteFormScope
                                                 {
-                                                    if (progress_form.progressBar1.Value != 0)
+                                                    delete_form = delete_form,
+                                                    transactionScope = new AnimalDeleteTransactionScope
                                                     {
-                                                        progress_form.progressBar1.Value = 0;
-                                                        progress_form.progressLabel.Text = "0 %";
+                                                        tra = tra,
+                                                        state = new AnimalDeleteState { fullAnimalTags = fullAnimalTags, deleteImageDirPaths = deleteImageDirPaths, owner = this }
                                                     }
-                                                    Thread.Sleep(0);
                                                 }
                                             }
-                                        );
-                                        progressBarThread.Start();
+                                        };
+                                        new Thread(worker.Run).Start();
 
                                         // start form for progress bar
                                         progress_form.StartPosition = FormStartPosition.CenterParent;
                                         // ShowDialog blocks this method until the progress form
                                         // closes, so the later commit or rollback waits for it.
                                         progress_form.ShowDialog();
+                                        abort = worker.progressScope.formScope.transactionScope.state.abort;
                                     }
                                 }
                                 else
@@ -669,24 +668,16 @@ namespace BioTagger
                         tra.Commit();
                         progress_form.progressBar1.Value = 0;
                         progress_form.progressLabel.Text = "0 %";
-                        bool running = true;
-
-                        // set up progress bar in separate thread
-                        Thread progressBarThread = new Thread(
-                            delegate ()
+                        var imageWorker = new AnimalImageDeleteWorker
+                        {
+                            running = true,
+                            progressScope = new AnimalImageDeleteProgressScope
                             {
-                                while (running)
-                                {
-                                    if (progress_form.progressBar1.Value != 0)
-                                    {
-                                        progress_form.progressBar1.Value = 0;
-                                        progress_form.progressLabel.Text = "0 %";
-                                    }
-                                    Thread.Sleep(0);
-                                }
+                                progress_form = progress_form,
+                                transactionScope = new AnimalDeleteTransactionScope { state = new AnimalDeleteState { deleteImageDirPaths = deleteImageDirPaths } }
                             }
-                        );
-                        progressBarThread.Start();
+                        };
+                        new Thread(imageWorker.Run).Start();
                         progress_form.StartPosition = FormStartPosition.CenterParent;
                         progress_form.ShowDialog();
                     }

@@ -116,288 +116,27 @@ namespace BioTagger
                                             progress_form.progressBar1.Value = 0;
                                             progress_form.progressLabel.Text = "0 %";
 
-                                            bool running = true;
-
-                                            Thread thread1 = new Thread(() =>
+                                            var worker = new LoggerDeleteWorker
                                             {
-                                                // Every statement below finds its rows through
-                                                // signal_samples_groups, and most also go through
-                                                // activity_segments. A statement only matches rows
-                                                // while those parent rows still exist in this
-                                                // transaction, so the order of execution decides
-                                                // what each one reaches.
-                                                using (var deleteSignalSamplesGroupCommand = new SQLiteCommand("DELETE FROM signal_samples_groups WHERE accelerometer_id IN (@deleteIds) OR depth_id IN (@deleteIds) OR light_id IN (@deleteIds) OR gps_id IN (@deleteIds) OR logger_id IN (@deleteIds)", start_form.datasetConnection, transaction))
-                                                using (var deleteSignalSamplesCommand = new SQLiteCommand("DELETE FROM signal_samples WHERE logger_id IN (@deleteIds)", start_form.datasetConnection, transaction))
-                                                using (var deleteActivitySegFeatMapCommand = new SQLiteCommand("DELETE FROM activity_segment_feature_map WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteActivitySegsCommand = new SQLiteCommand("DELETE FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteAccFcmCommand = new SQLiteCommand("DELETE FROM acc_fcm_maps WHERE segment_id IN (SELECT id FROM acc_feature_meta WHERE accid IN (SELECT accelerometer_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteAccFeatSegMetaCommand = new SQLiteCommand("DELETE FROM acc_feature_meta WHERE accid IN (SELECT accelerometer_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteAccFeatTimesCommand = new SQLiteCommand("DELETE FROM acc_feature_timestamps WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteAccFeatDataCommand = new SQLiteCommand("DELETE FROM acc_features WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteDepthFeatTimesCommand = new SQLiteCommand("DELETE FROM depth_feature_timestamps WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteDepthFeatsCommand = new SQLiteCommand("DELETE FROM depth_features WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteIllumFeatTimesCommand = new SQLiteCommand("DELETE FROM illumination_feature_timestamps WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteIllumFeatsCommand = new SQLiteCommand("DELETE FROM illumination_features WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteGpsFeatTimesCommand = new SQLiteCommand("DELETE FROM gps_feature_timestamps WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteGpsFeatsCommand = new SQLiteCommand("DELETE FROM gps_features WHERE segment_id IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteClusterGroupsCommand = new SQLiteCommand("DELETE FROM cluster_groups WHERE cluster_id IN (SELECT cluster_id FROM clusters WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteClustersCommand = new SQLiteCommand("DELETE FROM clusters WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-
-                                                using (var selectAccImageDirsCommand = new SQLiteCommand("SELECT acc_image_dir FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var updateActivitySegsCommand = new SQLiteCommand("UPDATE activity_segments SET acc_image_dir = NULL WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteOverlapCommand = new SQLiteCommand("DELETE FROM segment_overlaps WHERE segment_id_1 IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))) OR segment_id_2 IN (SELECT segment_id FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds)))", start_form.datasetConnection, transaction))
-                                                using (var deleteActivitySegmentsCommand = new SQLiteCommand("DELETE FROM activity_segments WHERE group_id IN (SELECT group_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteAccelerometersCommand = new SQLiteCommand("DELETE FROM accelerometers WHERE accelerometer_id IN (SELECT accelerometer_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteDepthsCommand = new SQLiteCommand("DELETE FROM depths WHERE depth_id IN (SELECT depth_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteLightsCommand = new SQLiteCommand("DELETE FROM lights WHERE light_id IN (SELECT light_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteGpsesCommand = new SQLiteCommand("DELETE FROM gps WHERE gps_id IN (SELECT gps_id FROM signal_samples_groups WHERE logger_id IN (@deleteIds))", start_form.datasetConnection, transaction))
-                                                using (var deleteSignalGroupsCommand = new SQLiteCommand("DELETE FROM signal_samples_groups WHERE logger_id IN (@deleteIds)", start_form.datasetConnection, transaction))
-                                                using (var deleteloggerDeploymentCommand = new SQLiteCommand("DELETE FROM logger_deployments WHERE logger_id IN (@deleteIds)", start_form.datasetConnection, transaction))
+                                                running = true,
+                                                progressScope = new LoggerDeleteProgressScope
                                                 {
-                                                    // The selected logger ids are joined with commas and
-                                                    // no spaces, for example indices {0, 2} over ids [5,
-                                                    // 9, 14] give "5,14".
-                                                    String deleteIdsString = "";
-                                                    int numSelect = delete_form.SelectedLoggerIndices.Count;
-                                                    for (int i = 0; i < numSelect; i++)
+                                                    progress_form = progress_form,
+                                                    formScope = new LoggerDeleteFormScope
                                                     {
-                                                        deleteIdsString += "" + fullLoggerIds[delete_form.SelectedLoggerIndices[i]];
-                                                        if (i < (numSelect - 1))
+                                                        delete_form = delete_form,
+                                                        transactionScope = new LoggerDeleteTransactionScope
                                                         {
-                                                            deleteIdsString += ",";
+                                                            tra = transaction,
+                                                            state = new LoggerDeleteState { fullLoggerIds = fullLoggerIds, fullAnimalTags = fullAnimalTags, animalToLogger = animalToLogger, fullLoggerTags = fullLoggerTags, deleteImageDirPaths = deleteImageDirPaths, owner = this }
                                                         }
                                                     }
-                                                    // One animal tag is kept per selected index. If two
-                                                    // selected loggers belong to the same animal, that
-                                                    // tag appears twice and gets two parameter pairs.
-                                                    List<string> selectedAnimalTags = delete_form.SelectedLoggerIndices.Select(index => fullAnimalTags[index]).ToList();
-                                                    // Parameter names are numbered by position,
-                                                    // @animalTag0..n and @source0..n. They must match
-                                                    // the names added in the loop further down, which
-                                                    // use the same index j.
-                                                    string deleteVideoLabelsSql = "UPDATE labels SET source = NULL WHERE animal_tag IN (" + String.Join(",", selectedAnimalTags.Select((tag, index) => "@animalTag" + index)) + ") AND source IN (" + String.Join(",", selectedAnimalTags.Select((tag, index) => "@source" + index)) + ")";
-
-                                                    // Progress updates are marshalled to the dialog's
-                                                    // thread with Invoke, which blocks the worker until
-                                                    // the UI thread runs the delegate.
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 0;
-                                                    }));
-
-                                                    // Each command gets the same comma-joined id string
-                                                    // under the name deleteIds.
-                                                    deleteSignalSamplesGroupCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    int count = deleteSignalSamplesGroupCommand.ExecuteNonQuery();
-                                                    int count0 = count;
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 100;
-                                                    }));
-
-                                                    deleteSignalSamplesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteSignalSamplesCommand.ExecuteNonQuery();
-                                                    int count1 = count;
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 200;
-                                                    }));
-
-                                                    deleteActivitySegFeatMapCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteActivitySegFeatMapCommand.ExecuteNonQuery();
-                                                    int count2 = count;
-
-                                                    deleteActivitySegsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteActivitySegsCommand.ExecuteNonQuery();
-                                                    int count3 = count;
-
-                                                    deleteAccFcmCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteAccFcmCommand.ExecuteNonQuery();
-                                                    int count8 = count;
-
-                                                    deleteAccFeatSegMetaCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteAccFeatSegMetaCommand.ExecuteNonQuery();
-                                                    int count4 = count;
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 300;
-                                                    }));
-
-                                                    deleteAccFeatTimesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteAccFeatTimesCommand.ExecuteNonQuery();
-                                                    int count5 = count;
-
-                                                    deleteAccFeatDataCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteAccFeatDataCommand.ExecuteNonQuery();
-                                                    int count6 = count;
-
-                                                    deleteDepthFeatTimesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteDepthFeatTimesCommand.ExecuteNonQuery();
-                                                    int count9 = count;
-
-                                                    deleteDepthFeatsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteDepthFeatsCommand.ExecuteNonQuery();
-                                                    int count10 = count;
-
-                                                    deleteIllumFeatTimesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteIllumFeatTimesCommand.ExecuteNonQuery();
-                                                    int count11 = count;
-
-                                                    deleteIllumFeatsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteIllumFeatsCommand.ExecuteNonQuery();
-                                                    int count12 = count;
-
-                                                    deleteGpsFeatTimesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteGpsFeatTimesCommand.ExecuteNonQuery();
-                                                    int count13 = count;
-
-                                                    deleteGpsFeatsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteGpsFeatsCommand.ExecuteNonQuery();
-                                                    int count14 = count;
-
-                                                    deleteClusterGroupsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteClusterGroupsCommand.ExecuteNonQuery();
-                                                    int count16 = count;
-
-                                                    deleteClustersCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteClustersCommand.ExecuteNonQuery();
-                                                    int count17 = count;
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 500;
-                                                    }));
-
-                                                    // Read the image folder paths before the UPDATE
-                                                    // below sets acc_image_dir to NULL and before the
-                                                    // segment rows are deleted. After either step, the
-                                                    // paths cannot be recovered.
-                                                    selectAccImageDirsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    using (var reader = selectAccImageDirsCommand.ExecuteReader())
-                                                    {
-                                                        if (reader.HasRows)
-                                                        {
-                                                            while (reader.Read())
-                                                            {
-                                                                if (!reader.IsDBNull(reader.GetOrdinal("acc_image_dir")))
-                                                                {
-                                                                    var image_dir = reader.GetString(reader.GetOrdinal("acc_image_dir"));
-                                                                    int indexOf = image_dir.IndexOf("accelerometer");
-                                                                    if (indexOf > -1)
-                                                                    {
-                                                                        // "accelerometer" is 13 characters, so the kept
-                                                                        // prefix ends at the end of that word and drops
-                                                                        // anything after it. For example,
-                                                                        // "D:\data\A7\accelerometer\seg12\img" becomes
-                                                                        // "D:\data\A7\accelerometer", and that whole folder
-                                                                        // is later deleted recursively.
-                                                                        string toDelete = image_dir.Substring(0, indexOf + 13);
-                                                                        deleteImageDirPaths.Add(toDelete);
-                                                                    }
-                                                                }
-                                                            }
-                                                        }
-                                                    }
-                                                    updateActivitySegsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = updateActivitySegsCommand.ExecuteNonQuery();
-                                                    int count15 = count;
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 700;
-                                                    }));
-
-                                                    deleteOverlapCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteOverlapCommand.ExecuteNonQuery();
-                                                    int count18 = count;
-
-                                                    deleteActivitySegmentsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteActivitySegmentsCommand.ExecuteNonQuery();
-                                                    int count19 = count;
-
-                                                    deleteAccelerometersCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteAccelerometersCommand.ExecuteNonQuery();
-                                                    int count20 = count;
-
-                                                    deleteDepthsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteDepthsCommand.ExecuteNonQuery();
-                                                    int count21 = count;
-
-                                                    deleteLightsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteLightsCommand.ExecuteNonQuery();
-                                                    int count22 = count;
-
-                                                    deleteGpsesCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteGpsesCommand.ExecuteNonQuery();
-                                                    int count23 = count;
-
-                                                    deleteSignalGroupsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteSignalGroupsCommand.ExecuteNonQuery();
-                                                    int count24 = count;
-
-                                                    deleteloggerDeploymentCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                    count = deleteloggerDeploymentCommand.ExecuteNonQuery();
-                                                    int count25 = count;
-
-                                                    using (var deleteVideoLabelsCommand = new SQLiteCommand(deleteVideoLabelsSql, start_form.datasetConnection, transaction))
-                                                    {
-                                                        // The labels statement has no @deleteIds
-                                                        // placeholder. Only the numbered animalTag and
-                                                        // source parameters are used by its SQL.
-                                                        deleteVideoLabelsCommand.Parameters.AddWithValue("deleteIds", deleteIdsString);
-                                                        for (int j = 0; j < selectedAnimalTags.Count; j++)
-                                                        {
-                                                            deleteVideoLabelsCommand.Parameters.AddWithValue("animalTag" + j, selectedAnimalTags[j]);
-                                                            // The source value for imported video labels is
-                                                            // "LABELSTUDIO:" followed by the animal tag. Only
-                                                            // labels whose source matches one of these values
-                                                            // get their source cleared; the rows themselves are
-                                                            // kept.
-                                                            deleteVideoLabelsCommand.Parameters.AddWithValue("source" + j, "LABELSTUDIO:" + selectedAnimalTags[j]);
-                                                        }
-                                                        // The result of this update is not added to the
-                                                        // total below, so label changes alone never decide
-                                                        // whether the run counts as done.
-                                                        count = deleteVideoLabelsCommand.ExecuteNonQuery();
-                                                    }
-
-                                                    progress_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        progress_form.progressBar1.Value = 900;
-                                                    }));
-
-                                                    // If every statement touched zero rows, nothing was
-                                                    // deleted. The run is then treated as cancelled, the
-                                                    // transaction is rolled back and the "cancelled"
-                                                    // message is shown.
-                                                    if (count0 + count1 + count2 + count3 + count4 + count5 + count6 + count8 + count9 + count10 + count11 + count12 + count13 + count14 + count15 + count16 + count17 + count18 + count19 + count20 + count21 + count22 + count23 + count24 + count25 == 0)
-                                                    {
-                                                        abort = true;
-                                                    }
-                                                    else
-                                                    {
-                                                        // The per-table row counts are written to the
-                                                        // console only. The format has one more placeholder
-                                                        // than arguments because count7 does not exist.
-                                                        Console.WriteLine("{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10}, {11}, {12}, {13}, {14}, {15}, {16}, {17}, {18}, {19}, {20}, {21}, {22}, {23}, {24}, {25}", count0, count1, count2, count3, count4, count5, count6, count8, count9, count10, count11, count12, count13, count14, count15, count16, count17, count18, count19, count20, count21, count22, count23, count24, count25);
-                                                    }
-
-                                                    delete_form.Invoke(new MethodInvoker(delegate ()
-                                                    {
-                                                        delete_form.Close();
-                                                    }));
-                                                    running = false;
                                                 }
-                                            });
-
-                                            // The worker starts before the modal dialog opens.
-                                            // ShowDialog returns only once the dialog is closed.
-                                            thread1.Start();
+                                            };
+                                            new Thread(worker.Run).Start();
                                             progress_form.StartPosition = FormStartPosition.CenterParent;
                                             progress_form.ShowDialog();
+                                            abort = worker.progressScope.formScope.transactionScope.state.abort;
                                         }
                                     }
                                     else
@@ -431,64 +170,16 @@ namespace BioTagger
                             transaction.Commit();
                             progress_form.progressBar1.Value = 0;
                             progress_form.progressLabel.Text = "0 %";
-                            bool running = true;
-                            Thread thread = new Thread(() =>
+                            var imageWorker = new LoggerImageDeleteWorker
                             {
-                                int i = 0;
-                                // Each folder is attempted independently. A missing or locked
-                                // folder is logged to the console and the loop moves on, so the
-                                // remaining folders are still deleted.
-                                foreach (string dir in deleteImageDirPaths)
+                                running = true,
+                                progressScope = new LoggerImageDeleteProgressScope
                                 {
-                                    try
-                                    {
-                                        if (progress_form.IsHandleCreated && !progress_form.IsDisposed)
-                                        {
-                                            // The percentage is taken before the current folder is
-                                            // deleted. For example, with 8 folders the bar reads
-                                            // 0, 12, 25, 37 and so on, and never reaches 100
-                                            // inside the loop.
-                                            double percentComplete = ((double)i / deleteImageDirPaths.Count) * 100;
-                                            int percentCompleteInt = (int)percentComplete;
-                                            progress_form.Invoke(new MethodInvoker(delegate ()
-                                            {
-                                                progress_form.progressBar1.Value = percentCompleteInt;
-                                                progress_form.progressLabel.Text = percentCompleteInt.ToString() + " %";
-                                            }));
-                                        }
-                                        // The recursive delete removes the folder and everything
-                                        // beneath it. Duplicate paths in the list fail on their
-                                        // second attempt and fall into the catch.
-                                        Directory.Delete(dir, true);
-                                    }
-                                    catch (Exception innerE)
-                                    {
-                                        Console.WriteLine(innerE.ToString());
-                                    }
-                                    i++;
+                                    progress_form = progress_form,
+                                    transactionScope = new LoggerDeleteTransactionScope { state = new LoggerDeleteState { deleteImageDirPaths = deleteImageDirPaths } }
                                 }
-
-                                // The dialog may already be closed or disposed by the time the
-                                // loop ends. The check and the empty catch let the thread finish
-                                // either way.
-                                try
-                                {
-                                    if (progress_form.IsHandleCreated && !progress_form.IsDisposed)
-                                    {
-                                        progress_form.Invoke(new MethodInvoker(delegate ()
-                                        {
-                                            progress_form.Close();
-                                        }));
-                                    }
-                                }
-                                catch (Exception)
-                                {
-                                    // In case it's closed already
-                                }
-                                running = false;
-                            });
-
-                            thread.Start();
+                            };
+                            new Thread(imageWorker.Run).Start();
                             progress_form.StartPosition = FormStartPosition.CenterParent;
                             progress_form.ShowDialog();
                         }
@@ -1059,128 +750,19 @@ namespace BioTagger
                     progress_form.progressBar1.Value = 0;
                     progress_form.progressLabel.Text = "0 %";
 
-                    bool running = true;
-                    ulong count = 0;
-                    int progress = 0;
-                    Thread thread = new Thread(() =>
+                    var worker = new FeatureExportWorker
                     {
-                        for(int i = 0; i < substrings.Length; i++)
+                        running = true,
+                        progressScope = new FeatureExportProgressScope
                         {
-                            // Segment ids are read in windows of 100000, each bounded inclusively
-                            // by seg_from and seg_to, one distinct id per row in ascending order.
-                            string cmdString = "SELECT segment_id FROM "+ substrings[i]+"features WHERE segment_id >= @seg_from AND segment_id <= @seg_to GROUP BY segment_id ORDER BY segment_id ASC";
-                            using (var queryFeaturesCommand = new SQLiteCommand(cmdString, start_form.datasetConnection))
-                            {
-                                string filename = "" + substrings[i] + "features.csv";
-                                var features_save_path = Path.Combine(save_dir, filename);
-
-                                // The file is created before any rows are read, so a table with no
-                                // features still produces an empty CSV.
-                                using (StreamWriter file = new StreamWriter(features_save_path, false))
-                                {
-                                    double segments_written = 0.0;
-
-                                    ulong seg_start = 0;
-                                    ulong seg_stp = 100000;
-                                    bool seg_complete = false;
-
-                                    // The window keeps advancing until the condition at the end of
-                                    // the reader block marks the table as complete.
-                                    while (!seg_complete)
-                                    {
-                                        if (abort)
-                                        {
-                                            break;
-                                        }
-                                        queryFeaturesCommand.Parameters.AddWithValue("seg_from", seg_start);
-                                        queryFeaturesCommand.Parameters.AddWithValue("seg_to", seg_stp);
-                                        long numrows = 0;
-
-                                        using (var reader = queryFeaturesCommand.ExecuteReader())
-                                        {
-                                            if (reader.HasRows)
-                                            {
-                                                numrows = reader.RecordsAffected;
-                                                while (reader.Read())
-                                                {
-                                                    try
-                                                    {
-                                                        if (progress_form.IsHandleCreated && !progress_form.IsDisposed)
-                                                        {
-                                                            if (progress_form.abort_transaction == true)
-                                                            {
-                                                                abort = true;
-                                                                break;
-                                                            }
-
-                                                            // count counts rows across all four tables against
-                                                            // the grand total, so the bar covers the whole
-                                                            // export rather than each table separately.
-                                                            progress = (int)((count / total) * 100);
-                                                            progress_form.progressBar1.BeginInvoke(new Action(() =>
-                                                            {
-                                                                progress_form.progressBar1.Value = progress;
-                                                                progress_form.progressLabel.Text = progress.ToString() + " %";
-                                                            }));
-                                                        }
-                                                    }
-                                                    catch (Exception) { }
-                                                    count++;
-
-                                                    if (!reader.IsDBNull(reader.GetOrdinal("segment_id")))
-                                                    {
-                                                        segments_written++;
-                                                        // A featurizer is built for each segment from the
-                                                        // current checkbox states of the start form, so the
-                                                        // features written follow the checkboxes at export
-                                                        // time.
-                                                        ADLFeaturizer.ADLFeaturizer featurizer = null;
-                                                        ADLSegment segment = start_form.getSegment(start_form.datasetConnection, reader.GetInt64(reader.GetOrdinal("segment_id")));
-                                                        switch (substrings[i])
-                                                        {
-                                                            case "acc_":
-                                                                featurizer = start_form.GetACCFeaturizerFromCheckBoxStates();
-                                                                break;
-                                                            case "depth_":
-                                                                featurizer = start_form.GetDepthFeaturizerFromCheckBoxStates();
-                                                                break;
-                                                            case "illumination_":
-                                                                featurizer = start_form.GetIllumFeaturizerFromCheckBoxStates();
-                                                                break;
-                                                            case "gps_":
-                                                                featurizer = start_form.GetGPSFeaturizerFromCheckBoxStates();
-                                                                break;
-                                                        }   
-                                                        file.WriteLine(segment.GetCsvString() + "," + featurizer.GetNumericalFeaturesString(segment));
-                                                        // The file is flushed after every line, so rows
-                                                        // already written stay on disk if the export stops
-                                                        // partway.
-                                                        file.Flush();
-                                                    }
-                                                }
-                                            }
-                                            // A window with no rows, or a first window with
-                                            // exactly one row, ends this table. The
-                                            // segments_written increment here does not affect any
-                                            // output.
-                                            if(numrows == 0 || (numrows == 1 && seg_start == 0))
-                                            {
-                                                segments_written++;
-                                                seg_complete = true;
-                                            }
-                                        }
-                                        seg_start += 100000;
-                                        seg_stp += 100000;
-                                    }
-                                }
-                            }
+                            progress_form = progress_form,
+                            state = new FeatureExportState { counts = counts, save_dir = save_dir, substrings = substrings, total = total, owner = this }
                         }
-                        running = false;
-                    });
-
-                    thread.Start();
+                    };
+                    new Thread(worker.Run).Start();
                     progress_form.StartPosition = FormStartPosition.CenterParent;
                     progress_form.ShowDialog();
+                    abort = worker.progressScope.state.abort;
                 }
             }
 
@@ -1249,229 +831,15 @@ namespace BioTagger
                 progress_form.progressBar1.Value = 0;
                 progress_form.progressLabel.Text = "0 %";
 
-                bool running = true;
-
-                Thread thread = new Thread(() =>
+                var worker = new RawDataExportWorker
                 {
-                    ulong count = 0;
-                    int progress = 0;
-                    // For each animal acc file then depth then illum then gps
-                    foreach(string animal in start_form.animalTags)
-                    {
-                        string[] data_types = new string[] {"acc_", "depth_", "illumination_", "gps_"};
-
-                        foreach(string data_type in data_types)
-                        {
-                            // Only groups with type_source 2 are used, and only for animals that
-                            // appear in the matching features table. Animals without extracted
-                            // features for a sensor get no raw file for it.
-                            string group_sql = "SELECT * FROM signal_samples_groups sg "+
-                                               "JOIN logger_deployments ld ON ld.logger_id = sg.logger_id "+
-                                               "JOIN loggers lg ON lg.logger_id = sg.logger_id " +
-                                               "WHERE ld.animal_tag = @animal AND type_source = 2 AND @animal IN (SELECT DISTINCT animal_tag FROM " + data_type + "features)";
-                            int group_count = 0;
-                            using (var group_command = new SQLiteCommand(group_sql, start_form.datasetConnection))
-                            {
-                                group_command.Parameters.AddWithValue("animal", animal);
-                                using (var group_reader = group_command.ExecuteReader())
-                                {
-                                    if (group_reader.HasRows)
-                                    {
-                                        while(group_reader.Read())
-                                        {
-                                            if (abort)
-                                            {
-                                                break;
-                                            }
-
-                                            bool align = false;
-                                            // The row limit is 720000 for acc and 500000 for the
-                                            // other sensors. count is declared outside all loops,
-                                            // so the limit is compared against the running total
-                                            // for the whole export.
-                                            ulong max_events = 500000;
-                                            string data_type_short;
-                                            Int16 type;
-                                            switch (data_type)
-                                            {
-                                                case "acc_":
-                                                    max_events = 720000;
-                                                    align = true;
-                                                    // Sample type codes: 100 is acc, 200 depth, 300
-                                                    // light, 400 gps. They must match the type column in
-                                                    // signal_samples.
-                                                    type = 100;
-                                                    data_type_short = "acc";
-
-                                                    if (group_reader.IsDBNull(group_reader.GetOrdinal("accelerometer_id")))
-                                                    {
-                                                        // Inside a switch within a loop, continue skips to
-                                                        // the next group row when this sensor has no id in
-                                                        // the group.
-                                                        continue;
-                                                    }
-                                                    break;
-                                                case "depth_":
-                                                    data_type_short = "depth";
-                                                    type = 200;
-                                                    if (group_reader.IsDBNull(group_reader.GetOrdinal("depth_id")))
-                                                    {
-                                                        continue;
-                                                    }
-                                                    break;
-                                                case "illumination_":
-                                                    data_type_short = "light";
-                                                    type = 300;
-                                                    if (group_reader.IsDBNull(group_reader.GetOrdinal("light_id")))
-                                                    {
-                                                        continue;
-                                                    }
-                                                    break;
-                                                case "gps_":
-                                                    data_type_short = "gps";
-                                                    type = 400;
-                                                    if (group_reader.IsDBNull(group_reader.GetOrdinal("gps_id")))
-                                                    {
-                                                        continue;
-                                                    }
-                                                    break;
-                                                default:
-                                                    throw new Exception("Data type " + data_type + " encountered that could not be matched.");
-                                            }
-
-                                            string signal_sql;
-                                            if (type == 400)
-                                            {
-                                                // GPS rows whose latitude or longitude equals the
-                                                // Int32 minimum value are left out of the export.
-                                                signal_sql = "SELECT timestamp_utc as timestamp, latitude, longitude " +
-                                                            "FROM signal_samples WHERE logger_id = @logger AND type = @type AND timestamp_utc >= @stt AND timestamp_utc <= @stp AND longitude != '-2147483648' AND latitude != '-2147483648' " +
-                                                            "ORDER BY timestamp_utc";
-                                            }
-                                            else
-                                            {
-                                                signal_sql = "SELECT timestamp_utc as timestamp, x, y, z " +
-                                                             "FROM signal_samples WHERE logger_id = @logger AND type = @type AND timestamp_utc >= @stt AND timestamp_utc <= @stp " +
-                                                             "ORDER BY timestamp_utc";
-                                            }
-
-                                            // The group's start and stop times get the same
-                                            // 24-character padding as label timestamps, so the
-                                            // string range comparison on timestamp_utc lines up.
-                                            string stt_string = group_reader.GetString(group_reader.GetOrdinal("utc_start")).PadRight(20, '.').PadRight(23, '0').PadRight(24, 'Z');
-                                            string endt_string = group_reader.GetString(group_reader.GetOrdinal("utc_stop")).PadRight(20, '.').PadRight(23, '0').PadRight(24, 'Z');
-
-                                            using (var signal_command = new SQLiteCommand(signal_sql, start_form.datasetConnection))
-                                            {
-                                                signal_command.Parameters.AddWithValue("logger", group_reader.GetInt64(group_reader.GetOrdinal("logger_id")));
-                                                signal_command.Parameters.AddWithValue("type", type);
-                                                signal_command.Parameters.AddWithValue("stt", stt_string);
-                                                signal_command.Parameters.AddWithValue("stp", endt_string);
-
-                                                using (var signal_reader = signal_command.ExecuteReader())
-                                                {
-                                                    if (signal_reader.HasRows == true)
-                                                    {
-                                                        ulong temp_count = 0;
-                                                        int file_ext = 1;
-                                                        // The first file for a group has no number. Later
-                                                        // parts are named ".1.csv", ".2.csv" and so on.
-                                                        string feature_save_path = Path.Combine(save_dir, animal + "." + data_type_short + "." + group_reader.GetString(group_reader.GetOrdinal("name")) + ".csv");
-
-                                                        // The writer is disposed in the finally block,
-                                                        // including the replacement writers created when the
-                                                        // file is split.
-                                                        StreamWriter file = new StreamWriter(feature_save_path, false);
-                                                        try
-                                                        {
-                                                            while (signal_reader.Read())
-                                                            {
-                                                                if (abort)
-                                                                {
-                                                                    break;
-                                                                }
-
-                                                                if (!signal_reader.IsDBNull(signal_reader.GetOrdinal("timestamp")))
-                                                                {
-                                                                    // Invoke is called on this form and blocks for the
-                                                                    // UI update once per sample row.
-                                                                    this.Invoke(new MethodInvoker(delegate ()
-                                                                    {
-                                                                        progress_form.progressBar1.Value = progress;
-                                                                        progress_form.progressLabel.Text = progress.ToString() + " %";
-                                                                    }));
-
-                                                                    // When the limit is passed a warning is shown and
-                                                                    // the rest of this group is skipped, but the next
-                                                                    // group is still read.
-                                                                    if (count > max_events)
-                                                                    {
-                                                                        MessageBox.Show("WARNING: Data for a device has a large number for events ("+count+") -- exporting only the first "+max_events+" rows from this device and some later labels may be cut off. Please check the timestamps and if more than "+max_events+" rows are needed please adjust the code to allow more rows and/or split the output files every 500k rows.", "Warning", MessageBoxButtons.OK);
-                                                                        break;
-                                                                    }
-                                                                    else if(temp_count > 2000000)
-                                                                    {
-                                                                        file.Close();
-                                                                        feature_save_path = Path.Combine(save_dir, animal + "." + data_type_short + "." + group_reader.GetString(group_reader.GetOrdinal("name")) + "." + file_ext + ".csv");
-                                                                        file = new StreamWriter(feature_save_path, false);
-                                                                        file_ext++;
-                                                                        temp_count = 0;
-                                                                        MessageBox.Show("WARNING: Exporting large file greater than 2 million rows. Splitting into multiple files as files of large size are not processed dependably.", "Warning", MessageBoxButtons.OK);
-                                                                    }
-                                                                    DateTime timestamp_utc = signal_reader.GetString(signal_reader.GetOrdinal("timestamp")).UtcStringToUtcDatetime();
-
-                                                                    if (type == 400)
-                                                                    {
-                                                                        var latitude = signal_reader.GetInt32(signal_reader.GetOrdinal("latitude"));
-                                                                        var longitude = signal_reader.GetInt32(signal_reader.GetOrdinal("longitude"));
-
-                                                                        // Every row has six columns: the timestamp, then
-                                                                        // three integer fields, then two more fields. GPS
-                                                                        // puts "0,0" first and latitude and longitude last.
-                                                                        file.WriteLine(timestamp_utc.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.ffffffK") + ",0,0," + latitude + "," + longitude);
-                                                                    }
-                                                                    else if (type == 200 || type == 300)
-                                                                    {
-                                                                        var value = signal_reader.GetInt32(signal_reader.GetOrdinal("x"));
-                                                                        // Depth and light carry a single value in x. The
-                                                                        // remaining columns are filled with zeros.
-                                                                        file.WriteLine(timestamp_utc.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.ffffffK") + "," + value + ",0,0,0.0,0.0");
-                                                                    }
-                                                                    else
-                                                                    {
-                                                                        var x = signal_reader.GetInt32(signal_reader.GetOrdinal("x"));
-                                                                        var y = signal_reader.GetInt32(signal_reader.GetOrdinal("y"));
-                                                                        var z = signal_reader.GetInt32(signal_reader.GetOrdinal("z"));
-                                                                        file.WriteLine(timestamp_utc.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.ffffffK") + "," + "" + x + "," + y + "," + z + ",0.0,0.0");
-                                                                    }
-                                                                    file.Flush();
-                                                                }
-                                                                // Rows with a null timestamp are not written but
-                                                                // still count toward the limit and the split size.
-                                                                count++;
-                                                                temp_count++;
-                                                                progress = (int)((signal_reader.RecordsAffected/ (double)max_events) *100.0);
-                                                            }
-                                                        }
-                                                        finally
-                                                        {
-                                                            file.Dispose();
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                    running = false;
-                });
-
-                thread.Start();
+                    running = true,
+                    progressScope = new RawDataExportProgressScope { progress_form = progress_form, state = new RawDataExportState { save_dir = save_dir, owner = this } }
+                };
+                new Thread(worker.Run).Start();
                 progress_form.StartPosition = FormStartPosition.CenterParent;
                 progress_form.ShowDialog();
+                abort = worker.progressScope.state.abort;
             }
 
 

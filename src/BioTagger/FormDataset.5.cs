@@ -58,85 +58,23 @@ namespace BioTagger {
 					progress_form.progressBar1.Value = 0;
 					progress_form.progressLabel.Text = "0 %";
 
-					bool running = true;
-
-					// The writer thread reads the same SQLite connection the dialog thread owns
-					// and sets progress controls directly, so this body must not be moved onto
-					// another shared resource without care. It closes the root element only when
-					// rows were read; the count check above makes that the expected path.
-					Thread t1 = new Thread(() => {
-						using (XmlWriter writer = XmlWriter.Create(filepath, settings)) {
-							writer.WriteStartDocument();
-							writer.WriteStartElement("DataContainer");
-
-							sql = "SELECT * FROM labels ORDER BY start_device_time ASC";
-							using (SQLiteCommand command = new SQLiteCommand(sql, start_form.datasetConnection))
-							using (SQLiteDataReader reader = command.ExecuteReader()) {
-								if (reader.HasRows) {
-									while (reader.Read()) {
-										// The progress dialog sets its abort flag on cancel; the
-										// loop stops at the next row and leaves a partly written
-										// file, which is deleted after the dialog closes.
-										if (progress_form.abort) {
-											abort = true;
-											break;
-										}
-
-										var id = reader.GetInt32(reader.GetOrdinal("id"));
-										var activity_id = reader.GetInt32(reader.GetOrdinal("activity_id"));
-										var activity = reader.GetString(reader.GetOrdinal("activity"));
-										var start_value = reader.GetDouble(reader.GetOrdinal("start_value"));
-										var end_value = reader.GetDouble(reader.GetOrdinal("end_value"));
-										// Stored times must match this exact pattern with
-										// milliseconds and an offset or zone designator, or
-										// ParseExact throws on this thread and the export stops
-										// there.
-										var start_device_time = DateTime.ParseExact(reader.GetString(reader.GetOrdinal("start_device_time")),"yyyy-MM-ddTHH:mm:ss.fffK",System.Globalization.CultureInfo.InvariantCulture);
-										var end_device_time = DateTime.ParseExact(reader.GetString(reader.GetOrdinal("end_device_time")), "yyyy-MM-ddTHH:mm:ss.fffK", System.Globalization.CultureInfo.InvariantCulture);
-										var value_units = reader.GetString(reader.GetOrdinal("value_units"));
-										var installation_id = reader.GetInt32(reader.GetOrdinal("installation_id"));
-
-										// The database id and activity id go into an XML comment
-										// so the label format shown by XmlFormatButton_Click stays
-										// unchanged while rows can still be traced back.
-										writer.WriteComment("id:"+id.ToString()+", activity_id:"+activity_id.ToString());
-
-										writer.WriteStartElement("labellist");
-										{
-											writer.WriteElementString("eventtype", activity.ToString());
-											// The 'Z' here is a literal letter, not a conversion,
-											// so the written time is the parsed DateTime as it
-											// stands; parsed values with an offset come back in
-											// local time, so the suffix matches only when that is
-											// UTC.
-											writer.WriteElementString("start", start_device_time.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
-											writer.WriteElementString("end", end_device_time.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
-											writer.WriteElementString("target", installation_id.ToString());
-										}
-										writer.WriteEndElement();
-
-										count += 1;
-										// Percent is computed in floating point so large counts do
-										// not overflow; for example 37 of 150 labels gives 24 %.
-										// The last row always gives 100 %.
-										progress = (int)((100.0 * count) / total);
-										progress_form.progressBar1.SetProgressNoAnimation(progress);
-										progress_form.progressLabel.Text = progress.ToString() + " %";
-									}
-									writer.WriteEndElement();
-									writer.WriteEndDocument();
-								}
-							}
+					var worker = new LabelExportWorker
+					{
+						running = true,
+						progressScope = new LabelExportProgressScope
+						{
+							progress_form = progress_form,
+							state = new LabelExportState { filepath = filepath, settings = settings, total = total, owner = this }
 						}
-						running = false;
-					});
-					t1.Start();
+					};
+					new Thread(worker.Run).Start();
 
 					// Show progress form
 					progress_form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 					// ShowDialog blocks here until the progress form closes; the export itself
-					// runs on t1 meanwhile.
+					// runs on the worker thread meanwhile.
 					progress_form.ShowDialog();
+					abort = worker.progressScope.state.abort;
 				}
 			}
 
@@ -166,18 +104,8 @@ namespace BioTagger {
 				progress_form.progressBar1.Value = 0;
 				progress_form.progressLabel.Text = "0 %";
 
-				bool running = true;
-
-				Thread t1 = new Thread(() => {
-					// VACUUM rewrites the whole file, then the checkpoint truncates the
-					// write-ahead log so its space is also returned. Both run as one batch on the
-					// shared connection.
-					using(SQLiteCommand VACUUM_AND_TRUNCATE_CMD = new SQLiteCommand("VACUUM; PRAGMA wal_checkpoint(TRUNCATE);", start_form.datasetConnection)) {
-						VACUUM_AND_TRUNCATE_CMD.ExecuteNonQuery();
-					}
-					running = false;
-				});
-				t1.Start();
+				var worker = new VacuumWorker { running = true, progressScope = new VacuumProgressScope { progress_form = progress_form, owner = this } };
+				new Thread(worker.Run).Start();
 
 				// Show progress form
 				progress_form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
@@ -185,7 +113,7 @@ namespace BioTagger {
 				
 				// After the dialog closes, the dialog thread waits here until the compaction
 				// thread finishes, so the completion message never shows before the work is done.
-				while(running) {
+				while(worker.running) {
 					Thread.Sleep(50);
 				}
 			}

@@ -6,8 +6,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using EGIS.Controls;
-using EGIS.ShapeFileLib;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
 
@@ -645,7 +643,7 @@ namespace BioTagger
                                 progress_form.progressLabel.Text = "0 of 0";
                                 // The label is shifted 10 pixels left to fit the wider "n of m"
                                 // text.
-                                progress_form.progressLabel.Location = new Point(progress_form.progressLabel.Location.X - 10, progress_form.progressLabel.Location.Y);
+                                progress_form.progressLabel.Location = new System.Drawing.Point(progress_form.progressLabel.Location.X - 10, progress_form.progressLabel.Location.Y);
 
                             }));
                         }
@@ -742,9 +740,9 @@ namespace BioTagger
                                         Bitmap img = BitmapConverter.ToBitmap(frame);
                                         img.Save(f, System.Drawing.Imaging.ImageFormat.Jpeg);
                                     }
-                                    // A file goes on the rollback list only if it is missing after
-                                    // the save.
-                                    if (!File.Exists(filepath))
+                                    // Every saved frame goes on the rollback list, so a cancelled
+                                    // import removes it again.
+                                    if (File.Exists(filepath))
                                     {
                                         rollbackFileList.Add(filepath);
                                     }
@@ -850,9 +848,8 @@ namespace BioTagger
                 }
 
             }
-            // abort is reset from the progress form, so a cancel from the year dialog alone is not
-            // reported to the caller.
-            abort = progress_form.abort_transaction;
+            // A cancel from the year dialog or the progress form is reported to the caller.
+            abort = abort || progress_form.abort_transaction;
             try
             {
                 if (progress_form.IsHandleCreated && !progress_form.IsDisposed)

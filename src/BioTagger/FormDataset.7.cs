@@ -25,7 +25,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public BioTagger.FormDataset.AnimalDeleteFormScope formScope;
+            public FormDataset.AnimalDeleteFormScope formScope;
 
             public Action closeAction;
 
@@ -50,13 +50,13 @@ namespace BioTagger
 
             public List<string> deleteImageDirPaths;
 
-            public BioTagger.FormDataset owner;
+            public FormDataset owner;
         }
 
         private sealed class AnimalDeleteProgressUpdate
         {
             public int progress;
-            public BioTagger.FormDataset.AnimalDeleteWorker worker;
+            public FormDataset.AnimalDeleteWorker worker;
             public Action updateAction;
 
             public AnimalDeleteProgressUpdate()
@@ -78,7 +78,7 @@ namespace BioTagger
         private sealed class AnimalDeleteTransactionScope
         {
             public SQLiteTransaction tra;
-            public BioTagger.FormDataset.AnimalDeleteState state;
+            public FormDataset.AnimalDeleteState state;
 
         }
 
@@ -89,7 +89,7 @@ namespace BioTagger
         private sealed class AnimalDeleteWorker
         {
             public bool running;
-            public BioTagger.FormDataset.AnimalDeleteProgressScope progressScope;
+            public FormDataset.AnimalDeleteProgressScope progressScope;
             internal void Run()
             {
                 // Progress is i / count × 100, truncated. With 4 animals the bar shows 0, 25, 50
@@ -181,7 +181,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public BioTagger.FormDataset.AnimalDeleteTransactionScope transactionScope;
+            public FormDataset.AnimalDeleteTransactionScope transactionScope;
 
             public Action closeAction;
         }
@@ -193,7 +193,7 @@ namespace BioTagger
         private sealed class AnimalImageDeleteWorker
         {
             public bool running;
-            public BioTagger.FormDataset.AnimalImageDeleteProgressScope progressScope;
+            public FormDataset.AnimalImageDeleteProgressScope progressScope;
 
             internal void Run()
             {
@@ -257,14 +257,14 @@ namespace BioTagger
         {
             public FormDeleteLoggerData delete_form;
 
-            public BioTagger.FormDataset.LoggerDeleteTransactionScope transactionScope;
+            public FormDataset.LoggerDeleteTransactionScope transactionScope;
         }
 
         private sealed class LoggerDeleteProgressScope
         {
             public FormProgressBar progress_form;
 
-            public BioTagger.FormDataset.LoggerDeleteFormScope formScope;
+            public FormDataset.LoggerDeleteFormScope formScope;
 
             public Action closeAction;
 
@@ -290,7 +290,7 @@ namespace BioTagger
             public Dictionary<string, List<string>> animalToLogger;
             public List<string> fullLoggerTags;
             public List<string> deleteImageDirPaths;
-            public BioTagger.FormDataset owner;
+            public FormDataset owner;
 
             public LoggerDeleteState()
             {
@@ -300,7 +300,7 @@ namespace BioTagger
         private sealed class LoggerDeleteProgressUpdate
         {
             public int progress;
-            public BioTagger.FormDataset.LoggerDeleteWorker worker;
+            public FormDataset.LoggerDeleteWorker worker;
             public Action updateAction;
             internal void UpdateProgress()
             {
@@ -313,7 +313,7 @@ namespace BioTagger
         private sealed class LoggerDeleteTransactionScope
         {
             public SQLiteTransaction tra;
-            public BioTagger.FormDataset.LoggerDeleteState state;
+            public FormDataset.LoggerDeleteState state;
 
         }
 
@@ -324,7 +324,7 @@ namespace BioTagger
         private sealed class LoggerDeleteWorker
         {
             public bool running;
-            public BioTagger.FormDataset.LoggerDeleteProgressScope progressScope;
+            public FormDataset.LoggerDeleteProgressScope progressScope;
 
             internal void Run()
             {
@@ -402,7 +402,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public BioTagger.FormDataset.LoggerDeleteTransactionScope transactionScope;
+            public FormDataset.LoggerDeleteTransactionScope transactionScope;
 
             public Action closeAction;
         }
@@ -413,7 +413,7 @@ namespace BioTagger
         private sealed class LoggerImageDeleteWorker
         {
             public bool running;
-            public BioTagger.FormDataset.LoggerImageDeleteProgressScope progressScope;
+            public FormDataset.LoggerImageDeleteProgressScope progressScope;
 
             internal void Run()
             {
@@ -492,7 +492,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public BioTagger.FormDataset.FeatureExportState state;
+            public FormDataset.FeatureExportState state;
 
             public Action updateAction;
 
@@ -506,7 +506,7 @@ namespace BioTagger
         private sealed class FeatureExportWorker
         {
             public bool running;
-            public BioTagger.FormDataset.FeatureExportProgressScope progressScope;
+            public FormDataset.FeatureExportProgressScope progressScope;
 
             internal void Run() {
                 for (int i = 0; i < this.progressScope.state.substrings.Length; i++) {
@@ -663,7 +663,7 @@ namespace BioTagger
         private sealed class RawDataExportProgressScope
         {
             public FormProgressBar progress_form;
-            public BioTagger.FormDataset.RawDataExportState state;
+            public FormDataset.RawDataExportState state;
             public Action closeAction;
             internal void CloseProgressForm()
             {
@@ -674,7 +674,7 @@ namespace BioTagger
         private sealed class RawDataExportProgressUpdate
         {
             public int progress;
-            public BioTagger.FormDataset.RawDataExportWorker worker;
+            public FormDataset.RawDataExportWorker worker;
             public Action updateAction;
             internal void UpdateProgress()
             {
@@ -690,7 +690,7 @@ namespace BioTagger
         private sealed class RawDataExportWorker
         {
             public bool running;
-            public BioTagger.FormDataset.RawDataExportProgressScope progressScope;
+            public FormDataset.RawDataExportProgressScope progressScope;
 
             internal void Run()
             {
@@ -902,13 +902,13 @@ namespace BioTagger
             public int progress;
             public int count;
             public double total;
-            public BioTagger.FormDataset owner;
+            public FormDataset owner;
         }
 
         private sealed class LabelExportProgressScope
         {
             public FormProgressBar progress_form;
-            public BioTagger.FormDataset.LabelExportState state;
+            public FormDataset.LabelExportState state;
             public Action updateAction;
             public Action closeAction;
         }
@@ -919,7 +919,7 @@ namespace BioTagger
         private sealed class LabelExportWorker
         {
             public bool running;
-            public BioTagger.FormDataset.LabelExportProgressScope progressScope;
+            public FormDataset.LabelExportProgressScope progressScope;
             internal void Run()
             {
                 // The output is a single DataContainer root holding one labellist element per
@@ -1021,7 +1021,7 @@ namespace BioTagger
         private sealed class VacuumProgressScope
         {
             public FormProgressBar progress_form;
-            public BioTagger.FormDataset owner;
+            public FormDataset owner;
             public Action closeAction;
         }
 
@@ -1031,7 +1031,7 @@ namespace BioTagger
         private sealed class VacuumWorker
         {
             public bool running;
-            public BioTagger.FormDataset.VacuumProgressScope progressScope;
+            public FormDataset.VacuumProgressScope progressScope;
             internal void Run()
             {
                 using (SQLiteCommand command = this.progressScope.owner.start_form.datasetConnection.CreateCommand())

@@ -16,7 +16,7 @@ namespace BioTagger
         /// No draw options are given. The colour ranges are fixed in Draw.
         /// </summary>
         public MicDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.MIC, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.MIC, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
         #endregion

@@ -13,7 +13,7 @@ namespace BioTagger
         /// The draw options set the full-scale value. With no option the scale defaults to 1024.
         /// </summary>
         public MicLevelDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.MICLEVEL, type, animalTag, loggerId, loggerTag, new String[] { "1024", "4096", "16384", "65536" }, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.MICLEVEL, type, animalTag, loggerId, loggerTag, new String[] { "1024", "4096", "16384", "65536" }, duplicateAnimalTags)
         {
         }
         #endregion

@@ -14,7 +14,7 @@ namespace BioTagger
         /// No draw options are given, so the scales in Draw are fixed.
         /// </summary>
         public MicNoisyDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.NOISY, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.NOISY, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
         #endregion

@@ -14,6 +14,8 @@ namespace BioTagger
         {
         }
 
+        protected override void CreateDataList() { }
+
         /// <summary>
         /// Maps maxValue to 0, zero to height/2 and -maxValue to height. Example: value 1.57 of pi
         /// on a 200-pixel image gives (1-0.5)*200/2 = 50.

@@ -13,7 +13,7 @@ namespace BioTagger
         /// The only shown Draw is the empty base method, so this strip draws nothing.
         /// </summary>
         public VideoDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.CAM, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.CAM, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
         #endregion

@@ -14,7 +14,7 @@ namespace BioTagger
         /// This strip only shows where clips start. It has no value axis.
         /// </summary>
         public WavDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.WAV, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.WAV, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
         #endregion

@@ -14,7 +14,7 @@ namespace BioTagger
         /// Each scan is drawn as text, with no numeric scale.
         /// </summary>
         public WifiDataLoader(String type, String animalTag, Int32 loggerId, String loggerTag, Boolean duplicateAnimalTags)
-            : base(BioTagger.DeviceConfig.DeviceType.WIFI, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
+            : base(DeviceConfig.DeviceType.WIFI, type, animalTag, loggerId, loggerTag, duplicateAnimalTags)
         {
         }
         #endregion

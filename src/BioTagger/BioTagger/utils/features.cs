@@ -1,4 +1,3 @@
-using BioTagger.BioTagger.db;
 
 namespace BioTagger.BioTagger.utils
 {
