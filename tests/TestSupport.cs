@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BioTagger;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BioTagger.Tests
+{
+    /// <summary>
+    /// A fresh data folder with conf.txt in the working directory, a FormStart over it, and
+    /// reflection access to the forms' private members.
+    /// </summary>
+    public class TestHome : IDisposable
+    {
+        public readonly string Dir;
+        public readonly FormStart Start;
+
+        public TestHome()
+        {
+            Dir = Path.Combine(Path.GetTempPath(), "biotagger-test-" + Guid.NewGuid().ToString("N"));
+            foreach (string sub in new[] { "database", "images", "export", "input" })
+            {
+                Directory.CreateDirectory(Path.Combine(Dir, sub));
+            }
+            Directory.SetCurrentDirectory(Dir);
+            File.WriteAllText("conf.txt", Dir);
+            Start = new FormStart();
+        }
+
+        public string DatasetFile(string name)
+        {
+            return Path.Combine(Dir, "database", name + ".sqlite");
+        }
+
+        public long Count(string sql)
+        {
+            using (var command = new SQLiteCommand(sql, Start.datasetConnection))
+            {
+                return Convert.ToInt64(command.ExecuteScalar());
+            }
+        }
+
+        public void Exec(string sql)
+        {
+            using (var command = new SQLiteCommand(sql, Start.datasetConnection))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public void Dispose()
+        {
+            Start.CloseDatasetConnection();
+            SQLiteConnection.ClearAllPools();
+            Start.Dispose();
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            MethodInfo info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .First(m => m.Name == method && m.GetParameters().Length == args.Length);
+            try
+            {
+                return info.Invoke(target, args);
+            }
+            catch (TargetInvocationException ex)
+            {
+                throw ex.InnerException;
+            }
+        }
+
+        public static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+    }
+
+    /// <summary>
+    /// Answers the modal boxes a job opens (message boxes, the year dialog): a UI timer closes
+    /// each with the next queued answer (OK when none) and records its text.
+    /// </summary>
+    public class DialogAnswers : IDisposable
+    {
+        public readonly List<string> Texts = new List<string>();
+        public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
+        public Func<Form, bool> Handle;
+        private readonly Timer timer = new Timer { Interval = 50 };
+
+        public DialogAnswers(params DialogResult[] answers)
+        {
+            foreach (DialogResult answer in answers)
+            {
+                Answers.Enqueue(answer);
+            }
+            timer.Tick += (sender, e) => Tick();
+            timer.Start();
+        }
+
+        private void Tick()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (form.Visible && Handle != null && Handle(form))
+                {
+                    continue;
+                }
+                if (form.Visible && form.GetType().Name == "MessageBoxForm")
+                {
+                    Texts.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) + " " + Text(form));
+                    form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
+                }
+            }
+        }
+
+        private static string Text(Form form)
+        {
+            FieldInfo field = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            return field == null ? "" : (string)field.GetValue(form);
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            timer.Dispose();
+        }
+    }
+}
