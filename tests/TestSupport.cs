@@ -21,6 +21,18 @@ namespace BioTagger.Tests
         public readonly string Dir;
         public readonly FormStart Start;
 
+        static TestHome()
+        {
+            // Showing a window first lets Mono's X11 driver load GTK 2 before OpenCV's native
+            // library brings in GTK 3, as happens in the program, where the start window comes
+            // first.
+            using (var form = new Form())
+            {
+                form.Show();
+                form.Close();
+            }
+        }
+
         public TestHome()
         {
             Dir = Path.Combine(Path.GetTempPath(), "biotagger-test-" + Guid.NewGuid().ToString("N"));
