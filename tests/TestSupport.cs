@@ -107,6 +107,8 @@ namespace BioTagger.Tests
         public readonly List<string> Texts = new List<string>();
         public readonly Queue<DialogResult> Answers = new Queue<DialogResult>();
         public Func<Form, bool> Handle;
+        /// <summary>Typed into the next file dialog's name box before Open/Save is clicked.</summary>
+        public string FilePath;
         private readonly Timer timer = new Timer { Interval = 50 };
 
         public DialogAnswers(params DialogResult[] answers)
@@ -127,10 +129,33 @@ namespace BioTagger.Tests
                 {
                     continue;
                 }
+                if (form.Visible && form.GetType().Name == "DialogForm")
+                {
+                    List<Control> controls = All(form).ToList();
+                    Button accept = controls.OfType<Button>().First(b => b.Text == "Open" || b.Text == "Save" || b.Text == "OK");
+                    ComboBox name = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (name != null)
+                    {
+                        name.Text = FilePath;
+                    }
+                    accept.PerformClick();
+                }
                 if (form.Visible && form.GetType().Name == "MessageBoxForm")
                 {
                     Texts.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) + " " + Text(form));
                     form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.OK;
+                }
+            }
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                {
+                    yield return grandChild;
                 }
             }
         }

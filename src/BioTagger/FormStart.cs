@@ -70,11 +70,21 @@ namespace BioTagger
                 CloseDatasetConnection();
                 datasetConnection = new SQLiteConnection("Data Source=" + datasetPath + ";Version=3;");
                 datasetConnection.Open();
-                // If the file has no configuration table, ExecuteReader throws here, and the
-                // connection just opened stays open.
+                // A file that is not a database, or has no configuration table, is refused like a
+                // dataset with no name.
                 using (SQLiteCommand command = new SQLiteCommand("SELECT dataset_name FROM configuration", datasetConnection))
                 {
-                    using (SQLiteDataReader reader = command.ExecuteReader())
+                    SQLiteDataReader dataReader;
+                    try
+                    {
+                        dataReader = command.ExecuteReader();
+                    }
+                    catch (SQLiteException)
+                    {
+                        CloseDatasetConnection();
+                        return false;
+                    }
+                    using (SQLiteDataReader reader = dataReader)
                     {
                         if (!reader.HasRows)
                         {
