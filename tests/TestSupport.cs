@@ -58,6 +58,14 @@ namespace BioTagger.Tests
             }
         }
 
+        public double Double(string sql)
+        {
+            using (var command = new SQLiteCommand(sql, Start.datasetConnection))
+            {
+                return Convert.ToDouble(command.ExecuteScalar());
+            }
+        }
+
         public void Exec(string sql)
         {
             using (var command = new SQLiteCommand(sql, Start.datasetConnection))

@@ -110,7 +110,7 @@ namespace BioTagger
                             winSampleRate < 1 ||
                             winSampleRate >= 256 )
                         {
-                            illumRateTextBox.Text = "1";
+                            gpsRateTextBox.Text = "1";
                             MessageBox.Show("Invalid integer passed for gps samples per min (1-255 valid)");
                             return;
                         }

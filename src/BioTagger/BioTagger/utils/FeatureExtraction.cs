@@ -1228,6 +1228,12 @@ namespace BioTagger.BioTagger.utils
                     {
                         transaction.Rollback();
                         abort = true;
+                        // The progress window is closed on failure too, so ShowDialog returns and
+                        // the run is reported as aborted.
+                        progress_form.BeginInvoke((MethodInvoker)delegate
+                        {
+                            progress_form.Close();
+                        });
                     }
                 }
             });
