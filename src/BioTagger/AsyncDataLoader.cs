@@ -260,8 +260,10 @@ namespace BioTagger
                 return this.dataList[this.dataList.Count - 1];
             }
 
-            // This needs dataList sorted by time. A zero-length query range divides by zero.
-            Int32 idx = (Int32)((this.dataList.Count * (dt - this.mQueryBegin).TotalMilliseconds) / ((mQueryEnd - this.mQueryBegin).TotalMilliseconds));
+            // This needs dataList sorted by time. A zero-length query range divides by zero. The
+            // list also holds samples read back before the query range, so the first guess is
+            // kept at 1 or more for the walk below to start.
+            Int32 idx = Math.Max(1, (Int32)((this.dataList.Count * (dt - this.mQueryBegin).TotalMilliseconds) / ((mQueryEnd - this.mQueryBegin).TotalMilliseconds)));
             // If the estimate falls at 0 or at the last index, the loop never runs and that row is
             // returned as it stands.
             while (0 < idx && idx < (this.dataList.Count - 1))

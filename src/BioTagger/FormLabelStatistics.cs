@@ -180,23 +180,23 @@ namespace BioTagger
                     totalCount +=(Int32) mmGroupedInfoList[s1][s2][0];
                     totalRunningTime += mmGroupedInfoList[s1][s2][1];
                 }
-                // Converts to minutes. Example: 150000 ms gives 2.5, shown as "3 m 30 s" because
-                // {0:0} rounds the whole minutes rather than truncating.
+                // Converts to minutes. Example: 150000 ms gives 2.5, shown as "2 m 30 s": the
+                // whole minutes are truncated and only the seconds are rounded.
                 Double sum = totalRunningTime / 1000 / 60;
                 String timeString;
                 if (sum < 60)
                 {
                     Double s = (sum - (int) sum) * 60;
-                    timeString = string.Format("{0:0}", sum) + " m " + string.Format("{0:0}", s) + " s";
+                    timeString = string.Format("{0:0}", Math.Floor(sum)) + " m " + string.Format("{0:0}", s) + " s";
                 }
                 else
                 {
                     // Under an hour the value is split into minutes and seconds, at an hour or
                     // more into hours and minutes. Example: 90.5 minutes gives h = 1.508 and m =
-                    // 30.5, shown as "2 h 31 m" since both parts are rounded.
+                    // 30.5, shown as "1 h 31 m": the hours are truncated, the minutes rounded.
                     Double h = sum / 60;
                     Double m = sum % 60;
-                    timeString = string.Format("{0:0}", h) + " h " + string.Format("{0:0}", m) + " m";
+                    timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
                 }
                 // totalCount is at least 1 here, because a group only exists once a label was
                 // added to it.
@@ -205,13 +205,13 @@ namespace BioTagger
                 if (avg < 60)
                 {
                     Double s = (avg - (int) avg) * 60;
-                    avgString = string.Format("{0:0}", avg) + " m " + string.Format("{0:0}", s) + " s";
+                    avgString = string.Format("{0:0}", Math.Floor(avg)) + " m " + string.Format("{0:0}", s) + " s";
                 }
                 else
                 {
                     Double h = avg / 60;
                     Double m = avg % 60;
-                    avgString = string.Format("{0:0}", h) + " h " + string.Format("{0:0}", m) + " m";
+                    avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
                 }
                 // When totalTime is zero, for example when every label has zero length, this
                 // division yields NaN rather than throwing.
@@ -239,25 +239,25 @@ namespace BioTagger
                         if (sum < 60)
                         {
                             Double s = (sum - (int)sum) * 60;
-                            timeString = string.Format("{0:0}", sum) + " m " + string.Format("{0:0}", s) + " s";
+                            timeString = string.Format("{0:0}", Math.Floor(sum)) + " m " + string.Format("{0:0}", s) + " s";
                         }
                         else
                         {
                             Double h = sum / 60;
                             Double m = sum % 60;
-                            timeString = string.Format("{0:0}", h) + " h " + string.Format("{0:0}", m) + " m";
+                            timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
                         }
                         avg = sum / mmGroupedInfoList[s1][s2][0];
                         if (avg < 60)
                         {
                             Double s = (avg - (int)avg) * 60;
-                            avgString = string.Format("{0:0}", avg) + " m " + string.Format("{0:0}", s) + " s";
+                            avgString = string.Format("{0:0}", Math.Floor(avg)) + " m " + string.Format("{0:0}", s) + " s";
                         }
                         else
                         {
                             Double h = avg / 60;
                             Double m = avg % 60;
-                            avgString = string.Format("{0:0}", h) + " h " + string.Format("{0:0}", m) + " m";
+                            avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
                         }
                         totalRate = mmGroupedInfoList[s1][s2][1] / totalTime;
                         // The " + " prefix marks a sub row. UpdateSublist finds the parent group
@@ -341,10 +341,9 @@ namespace BioTagger
                         var value = (label.End - label.Begin).ToString();
                         if (value != string.Empty)
                         {
-                            // Drops the first three characters of the TimeSpan text (the "hh:"
-                            // part) and keeps up to nine, so "00:02:05.5000000" becomes
-                            // "02:05.500".
-                            value = value.Substring(3, Math.Min(9, value.Length-3));    
+                            // Keeps the hours and cuts the ticks to milliseconds, so
+                            // "00:02:05.5000000" becomes "00:02:05.500".
+                            value = value.Substring(0, Math.Min(12, value.Length));
                         }
 
                         ListBoxLabelList.Items.Add(
@@ -367,12 +366,12 @@ namespace BioTagger
             if (ListBoxLabelList.SelectedIndex > 1)
             {
                 // Relies on the row layout from UpdateSublist: tokens 0 and 1 are the begin date
-                // and time, and the last token is the "mm:ss.fff" duration.
+                // and time, and the last token is the "hh:mm:ss.fff" duration.
                 var s = ListBoxLabelList.Text.Trim().Split(new[] {' '});
                 var start = DateTime.Parse(s[0].Trim() + " " + s[1].Trim());
-                // A leading "00:" is added so the duration parses as a time of day; only its hour,
-                // minute and second fields are used afterwards.
-                var end = DateTime.Parse("00:" + s[s.Length - 1].Trim());
+                // The duration parses as a time of day; only its hour, minute and second fields
+                // are used afterwards.
+                var end = DateTime.Parse(s[s.Length - 1].Trim());
 
                 // Adds 999 ms, rounding the duration up by up to a second, which makes up for the
                 // milliseconds lost from the begin time's seconds-only format.
