@@ -145,6 +145,7 @@ namespace BioTagger
             this.Name = "FormMain";
             this.Text = "Labeling Tool";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormMain_FormClosing);
+            this.Load += new System.EventHandler(this.FormMain_Load);
             this.ToolPanel.ResumeLayout(false);
             this.StripPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.CameraPictureBox)).EndInit();

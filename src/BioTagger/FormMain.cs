@@ -69,6 +69,14 @@ namespace BioTagger
                 // Selecting fills the calendar highlighting for the chosen animal.
                 this.AnimalComboBox.SelectedIndex = 0;
             }
+        }
+
+        /// <summary>
+        /// The strips are read once the window has its handle, so the loaders' results can be
+        /// drawn on it.
+        /// </summary>
+        private void FormMain_Load(object sender, EventArgs e)
+        {
             this.ReloadStrips();
         }
 
@@ -162,6 +170,7 @@ namespace BioTagger
                     mLoaders.Add(loader);
                     this.ADLDataContainer.DeviceList.Add(new ADLDevice(type, animalTag, loggerId, loggerTag, visible, option, duplicated.Contains(animalTag)));
                     mADLDataLayout.Add(loader);
+                    mADLDataLayout.GetCanvas(loader.Name).Paint += this.Canvas_Paint;
                     mADLDataLayout.SetOption(loader.Name, option);
                     mADLDataLayout.SetVisible(loader.Name, visible);
                 }
@@ -278,6 +287,20 @@ namespace BioTagger
                 }
             }
             canvas.Draw();
+            canvas.Invalidate();
+        }
+
+        /// <summary>
+        /// Paints a strip's foreground in its paint event too, so a strip that is shown or
+        /// uncovered later shows its drawing.
+        /// </summary>
+        private void Canvas_Paint(object sender, PaintEventArgs e)
+        {
+            LayeredCanvas canvas = (LayeredCanvas)sender;
+            lock (canvas.Foreground)
+            {
+                e.Graphics.DrawImage(canvas.Foreground, 0, 0);
+            }
         }
 
         private DateTime TimeAt(ADLDataLayout.ADLDataView view, int x)
