@@ -197,6 +197,7 @@ namespace BioTagger.Tests
         [Fact]
         public void CancelledDeleteKeepsTheDataset()
         {
+            WaitForCancel.Pressed.Reset();
             SQLiteFunction.RegisterFunction(typeof(WaitForCancel));
             using (var home = new TestHome())
             using (var dataset = TwoAnimals(home, "Keep"))
