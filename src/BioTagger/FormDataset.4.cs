@@ -690,9 +690,8 @@ namespace BioTagger
         }
 
         /// <summary>
-        /// Writes one CSV per feature table (acc_, depth_, illumination_, gps_) into "export" under
-        /// the home directory. Each line is the segment's CSV fields followed by its numerical
-        /// features.
+        /// Writes one CSV per non-empty feature table (acc_, depth_, illumination_, gps_) into
+        /// "export" under the home directory: a header row, then one line per stored feature row.
         /// </summary>
         private void ExportFeaturesToCSVButton_Click(object sender, EventArgs e)
         {
@@ -810,8 +809,8 @@ namespace BioTagger
         }
 
         /// <summary>
-        /// Exports raw signal samples into "export": one file per animal, sensor type and logger
-        /// name, split into numbered files after 2,000,000 rows.
+        /// Exports the raw data into "export": one file per logger, named after the dataset, the
+        /// animal and the logger, each row with the label that covers it.
         /// </summary>
         private void ExportRawDataToCSVButton_Click(object sender, EventArgs e)
         {
