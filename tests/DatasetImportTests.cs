@@ -164,7 +164,7 @@ namespace BioTagger.Tests
                 // Cancel in the progress window while video frames are written.
                 string folder = WriteLogbot(home, "lb", "B7");
                 Directory.CreateDirectory(Path.Combine(folder, "B7"));
-                WriteVideo(Path.Combine(folder, "B7", "PBOT0001.avi"), 150, 320, 240);
+                WriteVideo(Path.Combine(folder, "B7", "PBOT0001.avi"), 300, 320, 240);
                 TestHome.Set(dataset, "video_frame_rate", 100);
                 using (var answers = new DialogAnswers())
                 {

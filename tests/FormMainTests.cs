@@ -111,8 +111,12 @@ namespace BioTagger.Tests
                 var loaders = (System.Collections.Generic.List<AsyncDataLoader>)TestHome.Get(main, "mLoaders");
                 loaders[0].Visible = true;
                 main.ChangeCaptureTime(new DateTime(2019, 8, 2, 19, 40, 1), new DateTime(2019, 8, 2, 19, 40, 2));
-                System.Threading.Thread.Sleep(300);
-                Assert.Equal(new DateTime(2019, 8, 2, 19, 40, 1), loaders[0].GetData(new DateTime(2019, 8, 2, 19, 40, 1)).dt);
+                DateTime second = new DateTime(2019, 8, 2, 19, 40, 1);
+                for (int i = 0; i < 100 && (loaders[0].GetData(second) == null || loaders[0].GetData(second).dt != second); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.Equal(second, loaders[0].GetData(second).dt);
 
                 // The calendar marks the hours of the chosen animal's loggers.
                 TestHome.Call(main, "CalendarButton_Click", null, null);
