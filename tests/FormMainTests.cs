@@ -117,6 +117,8 @@ namespace BioTagger.Tests
                     System.Threading.Thread.Sleep(50);
                 }
                 Assert.Equal(second, loaders[0].GetData(second).dt);
+                Mouse(Canvas(main, "acc.B7"), "MouseMove", 0);
+                Assert.Equal("x=0.2, y=0.2, z=1", ((ToolTip)TestHome.Get(main, "StripToolTip")).GetToolTip(Canvas(main, "acc.B7")));
 
                 // The calendar marks the hours of the chosen animal's loggers.
                 TestHome.Call(main, "CalendarButton_Click", null, null);
