@@ -58,5 +58,4 @@ namespace BioTagger
             this.CancelProgressButton.Enabled = false;
         }
     }
-
 }
