@@ -118,6 +118,8 @@ namespace BioTagger.Tests
         /// <summary>Typed into the next file dialog's name box before Open/Save is clicked.</summary>
         public string FilePath;
         private readonly Timer timer = new Timer { Interval = 50 };
+        // Only the outermost of nested instances answers, so its Texts see every box.
+        private static DialogAnswers outermost;
 
         public DialogAnswers(params DialogResult[] answers)
         {
@@ -125,12 +127,17 @@ namespace BioTagger.Tests
             {
                 Answers.Enqueue(answer);
             }
+            outermost = outermost ?? this;
             timer.Tick += (sender, e) => Tick();
             timer.Start();
         }
 
         private void Tick()
         {
+            if (outermost != this)
+            {
+                return;
+            }
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (form.Visible && Handle != null && Handle(form))
@@ -178,6 +185,10 @@ namespace BioTagger.Tests
         {
             timer.Stop();
             timer.Dispose();
+            if (outermost == this)
+            {
+                outermost = null;
+            }
         }
     }
 }

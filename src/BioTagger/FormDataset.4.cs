@@ -431,9 +431,9 @@ namespace BioTagger
                                         }
                                         if (count > 0)
                                         {
-                                            if (MessageBox.Show("This dataset already has existing labels. Do you want to delete all the existing labels before importing new labels?", "DELETE Existing Labels?", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                            if (progress_form.Ask(() => MessageBox.Show("This dataset already has existing labels. Do you want to delete all the existing labels before importing new labels?", "DELETE Existing Labels?", MessageBoxButtons.YesNo)) == DialogResult.Yes)
                                             {
-                                                if (MessageBox.Show("Are you sure you want to DELETE all the existing labels?", "DELETE Existing Labels", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                                if (progress_form.Ask(() => MessageBox.Show("Are you sure you want to DELETE all the existing labels?", "DELETE Existing Labels", MessageBoxButtons.YesNo)) == DialogResult.Yes)
                                                 {
                                                     using (var deleteLabelsCommand = new SQLiteCommand("DELETE FROM labels", start_form.datasetConnection, transaction))
                                                     {
@@ -497,7 +497,7 @@ namespace BioTagger
                                         }
                                         else if (animalTags.Contains(label.AnimalTag) == false)
                                         {
-                                            if (MessageBox.Show("Animal ID: " + label.AnimalTag + " is not listed as an animal ID in this database. Do you want to add this as a new animal ID? (Note: If not, labels with this ID will not be imported.)", "Unknown animal ID found", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                            if (progress_form.Ask(() => MessageBox.Show("Animal ID: " + label.AnimalTag + " is not listed as an animal ID in this database. Do you want to add this as a new animal ID? (Note: If not, labels with this ID will not be imported.)", "Unknown animal ID found", MessageBoxButtons.YesNo)) == DialogResult.Yes)
                                             {
                                                 using (var addAnimalsCommand = new SQLiteCommand("INSERT INTO animals (animal_tag) VALUES (@animalTag)", start_form.datasetConnection, transaction))
                                                 {
@@ -522,7 +522,7 @@ namespace BioTagger
                                         }
                                         else if (activitySet.Contains(label.Event) == false)
                                         {
-                                            if (MessageBox.Show("Event type: " + label.Event + " is not listed as an activity class in this database. Do you want to add this as a new activity class? (Note: If not, labels of this class will not be imported.)", "Unknown activity class found", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                            if (progress_form.Ask(() => MessageBox.Show("Event type: " + label.Event + " is not listed as an activity class in this database. Do you want to add this as a new activity class? (Note: If not, labels of this class will not be imported.)", "Unknown activity class found", MessageBoxButtons.YesNo)) == DialogResult.Yes)
                                             {
                                                 // AddClass registers the new activity. The local set
                                                 // is updated so the question is not repeated.
@@ -596,7 +596,7 @@ namespace BioTagger
                                                                     // Every later overlapping label is still skipped.
                                                                     if (!foundOverlap)
                                                                     {
-                                                                        MessageBox.Show("WARNING: Overlapping label found. Any overlapping labels will be ignored during import.", "Overlapping label found.", MessageBoxButtons.OK);
+                                                                        progress_form.Ask(() => MessageBox.Show("WARNING: Overlapping label found. Any overlapping labels will be ignored during import.", "Overlapping label found.", MessageBoxButtons.OK));
                                                                         foundOverlap = true;
                                                                     }
                                                                     overlaps = true;
@@ -652,7 +652,7 @@ namespace BioTagger
                                 catch (Exception ex)
                                 {
                                     transaction.Rollback();
-                                    MessageBox.Show("Label import failed due to exception: " + ex.ToString());
+                                    progress_form.Ask(() => MessageBox.Show("Label import failed due to exception: " + ex.ToString()));
                                     throw;
                                 }
                             }

@@ -96,7 +96,7 @@ namespace BioTagger
                 // progress stays in step.
                 if (result.Count > 0)
                 {
-                    DialogResult dr = MessageBox.Show($"The animal id '{animalTag}' already has data stored in the database. Continue importing this CSV file? Yes: Import CSV file using the same Animal ID. No: Skip this CSV file.", "Duplicate animal ID found", MessageBoxButtons.YesNo);
+                    DialogResult dr = progress_form.Ask(() => MessageBox.Show($"The animal id '{animalTag}' already has data stored in the database. Continue importing this CSV file? Yes: Import CSV file using the same Animal ID. No: Skip this CSV file.", "Duplicate animal ID found", MessageBoxButtons.YesNo));
                     if (dr != DialogResult.Yes)
                     {
                         count++;
@@ -297,7 +297,7 @@ namespace BioTagger
                                     StartPosition = FormStartPosition.CenterParent
                                 })
                                 {
-                                    fyr.ShowDialog();
+                                    progress_form.Ask(fyr.ShowDialog);
                                     if (fyr.DialogResult == DialogResult.Cancel)
                                     {
                                         abort = true;

@@ -719,7 +719,7 @@ namespace BioTagger
                 // makes the logger loop below do nothing.
                 if (total == 0)
                 {
-                    MessageBox.Show("No raw data found in this dataset.");
+                    this.progressScope.progress_form.Ask(() => MessageBox.Show("No raw data found in this dataset."));
                     this.progressScope.state.abort = true;
                 }
                 using (SQLiteCommand loggerCommand = new SQLiteCommand("SELECT animal_tag, logger_tag, logger_id FROM logging_devices ORDER BY animal_tag, logger_tag", this.progressScope.state.owner.start_form.datasetConnection))

@@ -52,6 +52,31 @@ namespace BioTagger
             this.ResumeLayout(false);
         }
 
+        /// <summary>
+        /// Ends the window the worker's way. Under Mono, Form.Close is ignored while another modal
+        /// window (the dataset window) has the focus, so a shown dialog is ended by its result.
+        /// </summary>
+        public new void Close()
+        {
+            if (this.Modal)
+            {
+                this.DialogResult = DialogResult.OK;
+            }
+            else
+            {
+                base.Close();
+            }
+        }
+
+        /// <summary>
+        /// Shows a worker's question or message on this form's thread and returns the answer:
+        /// under Mono, windows drawn from two threads at once crash the program.
+        /// </summary>
+        public DialogResult Ask(Func<DialogResult> dialog)
+        {
+            return (DialogResult)this.Invoke(dialog);
+        }
+
         private void CancelProgressButton_Click(object sender, EventArgs e)
         {
             this.abort_transaction = true;
