@@ -232,6 +232,16 @@ namespace BioTagger.Tests
                 }
                 Assert.Equal("Saved", home.Start.datasetName);
                 Assert.Equal("Current dataset: Saved", ((Label)TestHome.Get(dataset, "CurrentLoadedLabel")).Text);
+
+                // Cancel after a refused file: no dataset is left, and the still enabled Compact
+                // button refuses to run.
+                using (var answers = new DialogAnswers(DialogResult.Cancel) { FilePath = notDataset })
+                {
+                    TestHome.Call(dataset, "LoadSqliteButton_Click", null, null);
+                    TestHome.Call(dataset, "CompactDatabaseButton_Click", null, null);
+                    Assert.Contains("before attempting to compact database", answers.Texts.Last());
+                }
+                Assert.Equal("BioTagger - No dataset Loaded", home.Start.Text);
             }
         }
 
@@ -255,6 +265,7 @@ namespace BioTagger.Tests
                 Application.DoEvents();
                 list.SelectedItem = "diving";
                 TestHome.Call(dataset, "RemoveClassButton_Click", null, null);
+                Assert.Equal("diving", text.Text);
                 Assert.Equal(1, home.Count("SELECT COUNT(*) FROM activities WHERE activity = 'flying'"));
                 Assert.Equal(0, home.Count("SELECT COUNT(*) FROM activities WHERE activity <> 'flying'"));
                 Assert.Equal(1, home.Count("SELECT COUNT(*) FROM imported_activities WHERE activity = ''"));
@@ -283,6 +294,7 @@ namespace BioTagger.Tests
                     TestHome.Call(dataset, "ImportLabelsButton_Click", null, null);
                     Assert.Contains("flying", answers.Texts[0]);
                     Assert.Contains("Overlapping label", answers.Texts[1]);
+                    Assert.Contains("2 labels imported", answers.Texts.Last());
                 }
                 Assert.Equal(2, home.Count("SELECT COUNT(*) FROM labels WHERE source = 'observer1.xml' AND animal_tag = 'B7'"));
                 Assert.Equal(1, home.Count("SELECT COUNT(*) FROM labels WHERE activity = 'resting' AND stt_timestamp = '2019-08-02T19:40:01.000Z'"));

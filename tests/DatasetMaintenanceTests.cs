@@ -92,6 +92,11 @@ namespace BioTagger.Tests
                 Assert.EndsWith(",flying", lines[2]);
                 Assert.EndsWith(",", lines[3]);
                 Assert.True(File.Exists(Path.Combine(home.Dir, "export", "Raw_raw_data_C3_lb0002.csv")));
+
+                home.Exec("DELETE FROM raw_data");
+                TestHome.Call(dataset, "ExportRawDataToCSVButton_Click", null, null);
+                Assert.Contains("No raw data found", answers.Texts[answers.Texts.Count - 2]);
+                Assert.Contains("Export cancelled", answers.Texts.Last());
             }
         }
 

@@ -67,6 +67,28 @@ namespace BioTagger.Tests
         }
 
         [Fact]
+        public void AccCrossingsAreCountedInTimeOrder()
+        {
+            using (var home = new TestHome())
+            using (var dataset = new FormDataset(home.Start))
+            {
+                // Seven seconds at 25 Hz, x and z at 0.5 in even seconds and 1.5 in odd ones: each
+                // 5 s window crosses its mean and 1 four times. Later windows wrap the ring buffer.
+                var lines = Enumerable.Range(0, 7 * 25).Select(i =>
+                    "2019,8,2,19,40," + (i / 25) + "," + (i % 25 * 40) + ",,,NF," + (i / 25 % 2 + 0.5) + ",0.2," + (i / 25 % 2 + 0.5) + ",1010,-1,-1");
+                DatasetImportTests.Import(home, dataset, "Cross", "logbot", DatasetImportTests.WriteInput(home, "cross", "B7.csv", new[] { DatasetImportTests.LogbotHeader }.Concat(lines).ToArray()));
+                using (var form = new FormExtraction(home.Start))
+                {
+                    Control<CheckBox>(form, "OnlyLabeledCheckBox").Checked = false;
+                    Control<TextBox>(form, "AccWindowSizeTextBox").Text = "5";
+                    Assert.Contains("Feature extraction complete", Run(form).Last());
+                }
+                Assert.Equal(3, home.Count("SELECT COUNT(*) FROM acc_features WHERE acc_X_mc = 4 AND acc_X_1c = 4 AND acc_Z_mc = 4 AND acc_Z_1c = 4"));
+                Assert.Equal(3, home.Count("SELECT COUNT(*) FROM acc_features"));
+            }
+        }
+
+        [Fact]
         public void AccRateMismatchWarnsAndNoStopsTheRun()
         {
             using (var home = new TestHome())
@@ -112,6 +134,11 @@ namespace BioTagger.Tests
                 Control<TextBox>(form, "accRateTextBox").Text = "fast";
                 Assert.Contains("Invalid integer passed for ACC sample rate", Run(form)[1]);
                 Assert.Equal("1", Control<TextBox>(form, "accRateTextBox").Text);
+
+                // 25 Hz for 11 s is over the extraction's 255-sample buffer.
+                Control<TextBox>(form, "accRateTextBox").Text = "25";
+                Control<TextBox>(form, "AccWindowSizeTextBox").Text = "11";
+                Assert.Contains("Currently limited to 255 ACC samples per window", Run(form)[1]);
 
                 Control<RadioButton>(form, "ExtractGPSRadioButton").Checked = true;
                 Control<TextBox>(form, "gpsRateTextBox").Text = "0";

@@ -261,9 +261,9 @@ namespace BioTagger
                 {
                     this.RemoveClass(classString);
 
-                    // A class goes on the stack only if it is still listed after RemoveClass. It
+                    // A class goes on the stack only if RemoveClass took it out of the list. It
                     // is then offered in the add box.
-                    if (!string.IsNullOrEmpty(classString.Trim()) && ClassListBox.Items.Contains(classString))
+                    if (!string.IsNullOrEmpty(classString.Trim()) && !ClassListBox.Items.Contains(classString))
                     {
                         // add to stack of deleted classes if not added back
                         classStack.Push(classString);

@@ -449,9 +449,9 @@ namespace BioTagger
                                     // is never evaluated.
                                     double total = labels.Count();
 
-                                    // The success message reports this count, which covers every
-                                    // labellist element read, including those skipped.
-                                    totalLabels = labels.Count();
+                                    // The success message reports the labels stored; skipped
+                                    // ones are not counted.
+                                    totalLabels = 0;
 
                                     ulong count2 = 0;
                                     int progress = 0;
@@ -619,6 +619,7 @@ namespace BioTagger
 
                                                     insertLabelCommand.ExecuteNonQuery();
                                                 }
+                                                totalLabels++;
                                             }
                                         }
                                     }

@@ -869,8 +869,8 @@ namespace BioTagger
                     }
                 }
                 // The abort state is read from the form once every file has been written or the
-                // export has stopped.
-                this.progressScope.state.abort = this.progressScope.progress_form.abort_transaction;
+                // export has stopped; an earlier abort (no raw data) is kept.
+                this.progressScope.state.abort |= this.progressScope.progress_form.abort_transaction;
                 {
                     try
                     {

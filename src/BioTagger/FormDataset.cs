@@ -625,6 +625,7 @@ namespace BioTagger
             this.Text = "Dataset Form";
 
             this.CurrentLoadedLabel.Text = "Current dataset: None";
+            this.start_form.Text = "BioTagger - No dataset Loaded";
 
             this.groupBox3.Enabled = false;
             this.groupBox4.Enabled = false;

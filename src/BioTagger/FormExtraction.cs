@@ -352,40 +352,50 @@ namespace BioTagger
 
                     // The argument order must match the FeatureExtraction constructor exactly.
                     // Many neighbouring arguments are bools or ints, so a swap still compiles.
-                    var handler = new FeatureExtraction(
-                        start_form,
-                        progress_bar_form,
-                        ExtractGPSRadioButton.Checked,
-                        ExtractACCRadioButton.Checked,
-                        ExtractDepthRadioButton.Checked,
-                        ExtractIllumRadioButton.Checked,
-                        enableScalableTime,
-                        OnlyLabeledCheckBox.Checked,
-                        labelOverlapPercentage,
-                        gpsWindowSize,
-                        accWindowSize,
-                        depthWindowSize,
-                        illumWindowSize,
-                        otherWindowSize,
-                        winSampleRate,
-                        sampleRate,
-                        depthSampleRate,
-                        illumSampleRate,
-                        otherSampleRate,
-                        CalibrateCheckBox.Checked,
-                        sampleLen,
-                        Sim8BitCheckBox.Checked,
-                        AddRotCheckBox.Checked,
-                        AddVarCheckBox.Checked,
-                        MaxDepthCheckBox.Checked,
-                        maxDepth,
-                        MinDepthCheckBox.Checked,
-                        minDepth,
-                        fptKm,
-                        riseRun,
-                        EuclCheckBox.Checked,
-                        ManhCheckBox.Checked
-                        );
+                    // The constructor refuses windows over its buffer limits with a message.
+                    FeatureExtraction handler;
+                    try
+                    {
+                        handler = new FeatureExtraction(
+                            start_form,
+                            progress_bar_form,
+                            ExtractGPSRadioButton.Checked,
+                            ExtractACCRadioButton.Checked,
+                            ExtractDepthRadioButton.Checked,
+                            ExtractIllumRadioButton.Checked,
+                            enableScalableTime,
+                            OnlyLabeledCheckBox.Checked,
+                            labelOverlapPercentage,
+                            gpsWindowSize,
+                            accWindowSize,
+                            depthWindowSize,
+                            illumWindowSize,
+                            otherWindowSize,
+                            winSampleRate,
+                            sampleRate,
+                            depthSampleRate,
+                            illumSampleRate,
+                            otherSampleRate,
+                            CalibrateCheckBox.Checked,
+                            sampleLen,
+                            Sim8BitCheckBox.Checked,
+                            AddRotCheckBox.Checked,
+                            AddVarCheckBox.Checked,
+                            MaxDepthCheckBox.Checked,
+                            maxDepth,
+                            MinDepthCheckBox.Checked,
+                            minDepth,
+                            fptKm,
+                            riseRun,
+                            EuclCheckBox.Checked,
+                            ManhCheckBox.Checked
+                            );
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                        return;
+                    }
 
                     // A true return from ExtractFeatures means extraction was aborted, the
                     // opposite sense of RunTestCode below.

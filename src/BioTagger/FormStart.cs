@@ -51,6 +51,7 @@ namespace BioTagger
             {
                 datasetConnection.Close();
             }
+            datasetConnection = null;
             datasetName = null;
             datasetPath = null;
         }

@@ -272,8 +272,8 @@ namespace BioTagger.BioTagger.utils
 
         /// <summary>
         /// Computes the accelerometer features over the whole ring buffer. Mean, variance, energy,
-        /// RMS, kurtosis and crest do not depend on sample order, so start_index is not needed; the
-        /// crossing counts walk the raw array order.
+        /// RMS, kurtosis and crest do not depend on sample order; the crossing counts follow time
+        /// order from start_index, the oldest sample once the buffer has wrapped.
         /// </summary>
         public bool ExtractAccFeatures(AccFeatures acc, int start_index)
         {
@@ -283,8 +283,8 @@ namespace BioTagger.BioTagger.utils
                 // one-crossing count tracks how often the total acceleration passes 1.
                 acc.acc_mag_mean = Mean(acc_mag_buffer, ACC_BUFFER_SIZE);
                 acc.acc_mag_var = Variance(acc_mag_buffer, ACC_BUFFER_SIZE);
-                acc.acc_mag_1c = RollingOneCross(acc_mag_buffer, ACC_BUFFER_SIZE);
-                acc.acc_mag_mc = RollingMeanCross(acc_mag_buffer, ACC_BUFFER_SIZE, acc.acc_mag_mean);
+                acc.acc_mag_1c = RollingOneCross(acc_mag_buffer, ACC_BUFFER_SIZE, start_index);
+                acc.acc_mag_mc = RollingMeanCross(acc_mag_buffer, ACC_BUFFER_SIZE, acc.acc_mag_mean, start_index);
                 acc.acc_mag_energy = Energy(acc_mag_buffer, ACC_BUFFER_SIZE);
                 acc.acc_mag_kurtosis = Kurtosis(acc_mag_buffer, ACC_BUFFER_SIZE);
                 acc.acc_mag_crest = Crest(acc_mag_buffer, ACC_BUFFER_SIZE);
@@ -296,8 +296,8 @@ namespace BioTagger.BioTagger.utils
             {
                 acc.acc_X_mean = Mean(acc_X_buffer, ACC_BUFFER_SIZE);
                 acc.acc_X_var = Variance(acc_X_buffer, ACC_BUFFER_SIZE);
-                acc.acc_X_1c = RollingOneCross(acc_X_buffer, ACC_BUFFER_SIZE);
-                acc.acc_X_mc = RollingMeanCross(acc_X_buffer, ACC_BUFFER_SIZE, acc.acc_X_mean);
+                acc.acc_X_1c = RollingOneCross(acc_X_buffer, ACC_BUFFER_SIZE, start_index);
+                acc.acc_X_mc = RollingMeanCross(acc_X_buffer, ACC_BUFFER_SIZE, acc.acc_X_mean, start_index);
                 acc.acc_X_energy = Energy(acc_X_buffer, ACC_BUFFER_SIZE);
                 acc.acc_X_kurtosis = Kurtosis(acc_X_buffer, ACC_BUFFER_SIZE);
                 acc.acc_X_crest = Crest(acc_X_buffer, ACC_BUFFER_SIZE);
@@ -309,8 +309,8 @@ namespace BioTagger.BioTagger.utils
             {
                 acc.acc_Y_mean = Mean(acc_Y_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Y_var = Variance(acc_Y_buffer, ACC_BUFFER_SIZE);
-                acc.acc_Y_1c = RollingOneCross(acc_Y_buffer, ACC_BUFFER_SIZE);
-                acc.acc_Y_mc = RollingMeanCross(acc_Y_buffer, ACC_BUFFER_SIZE, acc.acc_Y_mean);
+                acc.acc_Y_1c = RollingOneCross(acc_Y_buffer, ACC_BUFFER_SIZE, start_index);
+                acc.acc_Y_mc = RollingMeanCross(acc_Y_buffer, ACC_BUFFER_SIZE, acc.acc_Y_mean, start_index);
                 acc.acc_Y_energy = Energy(acc_Y_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Y_kurtosis = Kurtosis(acc_Y_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Y_crest = Crest(acc_Y_buffer, ACC_BUFFER_SIZE);
@@ -322,8 +322,8 @@ namespace BioTagger.BioTagger.utils
             {
                 acc.acc_Z_mean = Mean(acc_Z_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Z_var = Variance(acc_Z_buffer, ACC_BUFFER_SIZE);
-                acc.acc_Z_1c = RollingOneCross(acc_Z_buffer, ACC_BUFFER_SIZE);
-                acc.acc_Z_mc = RollingMeanCross(acc_Z_buffer, ACC_BUFFER_SIZE, acc.acc_Z_mean);
+                acc.acc_Z_1c = RollingOneCross(acc_Z_buffer, ACC_BUFFER_SIZE, start_index);
+                acc.acc_Z_mc = RollingMeanCross(acc_Z_buffer, ACC_BUFFER_SIZE, acc.acc_Z_mean, start_index);
                 acc.acc_Z_energy = Energy(acc_Z_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Z_kurtosis = Kurtosis(acc_Z_buffer, ACC_BUFFER_SIZE);
                 acc.acc_Z_crest = Crest(acc_Z_buffer, ACC_BUFFER_SIZE);
@@ -1829,12 +1829,12 @@ namespace BioTagger.BioTagger.utils
         /// <summary>
         /// Rolls through the entire buffer, adds 1 if a one-cross event occurs at sample x [i]
         /// </summary>
-        public byte RollingOneCross(float[] data, byte buffer_size)
+        public byte RollingOneCross(float[] data, byte buffer_size, int start_index)
         {
             byte one_cross_count = 0;
-            for (byte i = (byte)(buffer_size - 1); i > 0; --i)
+            for (byte i = 1; i < buffer_size; ++i)
             {
-                one_cross_count += (byte)(OneCross(data[i - 1], data[i]) ? 1 : 0);
+                one_cross_count += (byte)(OneCross(data[RollingIndex(start_index + i, buffer_size)], data[RollingIndex(start_index + i - 1, buffer_size)]) ? 1 : 0);
             }
 
             return one_cross_count;
