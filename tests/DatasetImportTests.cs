@@ -68,6 +68,7 @@ namespace BioTagger.Tests
             {
                 string folder = WriteInput(home, "axy", "A1.csv", "Date;Time;X;Y;Z;Pressure;location-lat;location-lon",
                     "2018/07/03;17:07:03.800;-0.31;0.50;-0.56;1002;34.81942;135.52971",
+                    "2018/07/03;17:07:04;-0.30;0.40;-0.50;1003;34.81943;135.52972",
                     "2018/07/03;17:07:04.800;-0.30;0.40;-0.50;1003;34.81943;135.52972");
                 Import(home, dataset, "Axy", "axytrek", folder);
 
@@ -207,6 +208,13 @@ namespace BioTagger.Tests
                 Assert.Equal(2, home.Count("SELECT COUNT(*) FROM animals"));
                 Assert.Equal(1, home.Count("SELECT COUNT(*) FROM logging_devices WHERE animal_tag = 'B7' AND logger_tag = 'lb0001'"));
                 Assert.Equal(5, home.Count("SELECT COUNT(*) FROM raw_data"));
+
+                // Two files of one animal become two loggers, each with its own hours.
+                string two = WriteInput(home, "two", "D4.a.csv", LogbotHeader, "2019,8,2,19,40,0,0,34.8,135.5,G3,0.1,0.2,1.0,1010,1,2");
+                WriteInput(home, "two", "D4.b.csv", LogbotHeader, "2019,8,2,20,40,0,0,34.8,135.5,G3,0.1,0.2,1.0,1010,1,2");
+                Import(home, dataset, "", "logbot", two, true, false, DialogResult.Yes);
+                Assert.Equal(2, home.Count("SELECT COUNT(DISTINCT c.logger_id) FROM capture_times c JOIN logging_devices l USING (logger_id) WHERE l.animal_tag = 'D4' AND c.date_hour_timestamp = l.date_hour_stt"));
+                Assert.Equal(2, home.Count("SELECT COUNT(*) FROM capture_times c JOIN logging_devices l USING (logger_id) WHERE l.animal_tag = 'D4'"));
             }
         }
 
@@ -299,6 +307,17 @@ namespace BioTagger.Tests
                 Assert.Equal(2, home.Count("SELECT COUNT(*) FROM labels WHERE source = 'observer1.xml' AND animal_tag = 'B7'"));
                 Assert.Equal(1, home.Count("SELECT COUNT(*) FROM labels WHERE activity = 'resting' AND stt_timestamp = '2019-08-02T19:40:01.000Z'"));
                 Assert.Equal(2, home.Count("SELECT COUNT(*) FROM activities"));
+
+                // A label element without its target ends the import as failed; nothing is stored.
+                string broken = Path.Combine(home.Dir, "input", "broken.xml");
+                File.WriteAllText(broken, "<DataContainer><labellist><eventtype>flying</eventtype></labellist></DataContainer>");
+                using (var answers = new DialogAnswers(DialogResult.No) { FilePath = broken })
+                {
+                    TestHome.Call(dataset, "ImportLabelsButton_Click", null, null);
+                    Assert.Contains("Label import failed", answers.Texts[1]);
+                    Assert.Contains("XML import cancelled", answers.Texts.Last());
+                }
+                Assert.Equal(2, home.Count("SELECT COUNT(*) FROM labels"));
             }
         }
 

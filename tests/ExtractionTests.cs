@@ -125,6 +125,27 @@ namespace BioTagger.Tests
         }
 
         [Fact]
+        public void GpsManhattanDistanceScalesLongitudeWithLatitude()
+        {
+            using (var home = new TestHome())
+            using (var dataset = new FormDataset(home.Start))
+            {
+                // Twelve minutes at latitude 60, a fix each minute 0.01 degrees further east.
+                var lines = Enumerable.Range(0, 12 * 25).Select(i =>
+                    "2019,8,2,19," + (i / 25) + "," + (i % 25 * 2) + ",0," + (i % 25 == 0 ? "60," + (135.5 + 0.01 * (i / 25)) + ",G3," : ",,NF,") + "0.1,0.2,1.0,1010,-1,-1");
+                DatasetImportTests.Import(home, dataset, "East", "logbot", DatasetImportTests.WriteInput(home, "east", "B7.csv", new[] { DatasetImportTests.LogbotHeader }.Concat(lines).ToArray()));
+                using (var form = new FormExtraction(home.Start))
+                {
+                    Control<RadioButton>(form, "ExtractGPSRadioButton").Checked = true;
+                    Control<CheckBox>(form, "OnlyLabeledCheckBox").Checked = false;
+                    Assert.Contains("Feature extraction complete", Run(form).Last());
+                }
+                // Due east the taxicab and straight-line distances agree.
+                Assert.Equal(3, home.Count("SELECT COUNT(*) FROM gps_features WHERE ABS(gps_manh_distance - gps_eucl_distance) < 0.001 AND gps_eucl_distance > 0"));
+            }
+        }
+
+        [Fact]
         public void InvalidInputAndOverwriteCancelLeaveTablesAlone()
         {
             using (var home = new TestHome())

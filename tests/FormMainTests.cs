@@ -34,10 +34,10 @@ namespace BioTagger.Tests
         }
 
         /// <summary>Raises a mouse event on a strip's canvas, as a real click does.</summary>
-        public static void Mouse(Control canvas, string kind, int x, int clicks = 1)
+        public static void Mouse(Control canvas, string kind, int x, int clicks = 1, int y = 40)
         {
             typeof(Control).GetMethod("On" + kind, BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, x, 40, 0) });
+                .Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, x, y, 0) });
         }
 
         public static void Drag(Control canvas, int from, int to)
@@ -127,20 +127,37 @@ namespace BioTagger.Tests
                 Assert.Equal(new[] { new DateTime(2019, 8, 2, 19, 0, 0) }, current.ToArray());
                 Assert.Equal("B7", calendar.VisibleTag);
 
+                // A calendar with no handlers and no date set starts at this month and steps back.
+                using (var bare = new ExCalendar { Size = new System.Drawing.Size(202, 220) })
+                {
+                    Mouse(bare, "MouseClick", 5, 1, 5);
+                    Assert.Equal(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-1), TestHome.Get(bare, "mFirstDate"));
+                }
+
                 // Choosing a label in the statistics window moves the capture window to it.
-                home.Exec("INSERT INTO labels (animal_tag, stt_timestamp, stp_timestamp, activity, source) VALUES ('B7', '2019-08-02T19:40:00.000Z', '2019-08-02T19:42:30.000Z', 'flying', 'x')");
+                home.Exec("INSERT INTO labels (animal_tag, stt_timestamp, stp_timestamp, activity, source) VALUES ('B7', '2019-08-02T19:40:00.000Z', '2019-08-02T19:42:30.000Z', 'flying', 'x'), " +
+                    "('B7', '2019-08-02T20:00:00.000Z', '2019-08-02T21:30:30.000Z', 'resting', 'x')");
                 TestHome.Call(main, "LoadLabels");
                 TestHome.Call(main, "StatisticsButton_Click", null, null);
                 var statistics = Application.OpenForms.OfType<FormLabelStatistics>().Single();
                 var groups = (ListBox)TestHome.Get(statistics, "ListBoxLabelStatistics");
                 Application.DoEvents();
                 Assert.Contains("2 m 30 s", groups.Items[2].ToString());
+                Assert.Contains("1 h 30 m", groups.Items[3].ToString());
                 groups.SelectedIndex = 2;
                 var list = (ListBox)TestHome.Get(statistics, "ListBoxLabelList");
                 list.SelectedIndex = list.Items.Count - 1;
                 TestHome.Call(statistics, "ListBoxLabelList_MouseDoubleClick", null, null);
                 Assert.Equal(new DateTime(2019, 8, 2, 19, 39, 59), main.CaptureBegin);
                 Assert.Equal(new DateTime(2019, 8, 2, 19, 42, 31, 999), main.CaptureEnd);
+
+                // Grouped by label type, the list names the animal in a row of its own, which
+                // holds no label to jump to.
+                ((CheckBox)TestHome.Get(statistics, "labelTypeCheckBox")).Checked = true;
+                groups.SelectedIndex = 2;
+                list.SelectedIndex = 2;
+                TestHome.Call(statistics, "ListBoxLabelList_MouseDoubleClick", null, null);
+                Assert.Equal(new DateTime(2019, 8, 2, 19, 39, 59), main.CaptureBegin);
 
                 statistics.Close();
                 TestHome.Call(main, "StatisticsButton_Click", null, null);
@@ -149,6 +166,67 @@ namespace BioTagger.Tests
                 main.Close();
                 Assert.True(calendar.IsDisposed);
             }
+        }
+
+        /// <summary>A loader whose load waits for the test, so the range can change meanwhile.</summary>
+        private class HeldLoader : AsyncDataLoader
+        {
+            public readonly System.Threading.ManualResetEvent Started = new System.Threading.ManualResetEvent(false);
+            public readonly System.Threading.ManualResetEvent Release = new System.Threading.ManualResetEvent(false);
+
+            public HeldLoader() : base(DeviceConfig.DeviceType.ACC, "acc", "B7", 1, "lb0001") { Visible = true; }
+
+            protected override void CreateDataList()
+            {
+                Started.Set();
+                Release.WaitOne(5000);
+            }
+        }
+
+        [Fact]
+        public void StripLoadersFollowRangeChanges()
+        {
+            using (var home = new TestHome())
+            using (var main = Open(home, "Loaders"))
+            {
+                var loaders = (System.Collections.Generic.List<AsyncDataLoader>)TestHome.Get(main, "mLoaders");
+                var layout = (ADLDataLayout)TestHome.Get(main, "mADLDataLayout");
+                layout.SetVisible("acc.B7", true);
+                layout.SetVisible("acc_mag.B7", true);
+                DateTime second = new DateTime(2019, 8, 2, 19, 40, 1);
+                for (int i = 0; i < 100 && (loaders[0].GetData(second) == null || loaders[1].GetData(second) == null); i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+
+                // The static magnitude with the window size left unset draws the plain magnitude.
+                loaders[1].AccType = "Static";
+                using (var bitmap = new System.Drawing.Bitmap(300, 80))
+                {
+                    loaders[1].Draw(bitmap, main.CaptureBegin, main.CaptureEnd);
+                }
+
+                // A lookup after a new range is set, before its list is built, still finds the
+                // nearest loaded row.
+                loaders[0].Visible = false;
+                loaders[0].AsyncRead(null, new DateTime(2019, 8, 2, 19, 39, 58), new DateTime(2019, 8, 2, 19, 39, 59));
+                Assert.Equal(new DateTime(2019, 8, 2, 19, 40, 1, 500), loaders[0].GetData(new DateTime(2019, 8, 2, 19, 40, 1, 400)).dt);
+            }
+
+            // A range asked for while a long load runs is loaded once that load ends.
+            var held = new HeldLoader();
+            var loaded = new System.Collections.Concurrent.ConcurrentQueue<DateTime>();
+            held.DelegateAllLoaded = (loader, begin, end) => loaded.Enqueue(begin);
+            var rows = new System.Data.DataTable().Select();
+            held.AsyncRead(rows, new DateTime(2019, 8, 2, 19, 0, 0), new DateTime(2019, 8, 2, 19, 1, 0));
+            held.Started.WaitOne(5000);
+            held.AsyncRead(rows, new DateTime(2019, 8, 2, 20, 0, 0), new DateTime(2019, 8, 2, 20, 1, 0));
+            held.Release.Set();
+            for (int i = 0; i < 100 && loaded.IsEmpty; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.Equal(new[] { new DateTime(2019, 8, 2, 20, 0, 0) }, loaded.ToArray());
         }
 
         [Fact]

@@ -103,6 +103,7 @@ namespace BioTagger
                             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         }
                         g.DrawLine(pen, 0, fromY, width, fromY);
+                        pen.Dispose();
                     }
 
                     // データポイント

@@ -81,6 +81,7 @@ namespace BioTagger
                         }
 
                         g.DrawLine(pen, 0, y, width, y);
+                        pen.Dispose();
                     }
 
                     DeviceData[] data = GetData(begin, end);
@@ -97,8 +98,9 @@ namespace BioTagger
                         float y3 = ((AccData)data[i]).y;
                         float z3 = ((AccData)data[i]).z;
 
-                        // A window size of 0 makes the smoothed modes fall back to raw magnitude.
-                        if (AccType.Equals("Raw") || AccMeanWindowSize == 0)
+                        // A window size of 0, or the unset -1, makes the smoothed modes fall back to
+                        // raw magnitude.
+                        if (AccType.Equals("Raw") || AccMeanWindowSize <= 0)
                         {
                            values[i] = (float)Math.Sqrt(Math.Pow(x3, 2) + Math.Pow(y3, 2) + Math.Pow(z3, 2));
                         }

@@ -243,71 +243,76 @@ namespace BioTagger
         /// <returns></returns>
         public DeviceData GetData(DateTime dt)
         {
-            // When the list is empty the method returns null, so callers must handle null.
-            if (this.dataList.Count == 0)
+            // The list is locked while it is read, so a worker rebuilding it waits until the
+            // lookup ends.
+            lock (this.dataList)
             {
-                return null;
-            }
-
-            // A time outside the loaded data snaps to the first or the last row.
-            if (dt <= this.dataList[0].dt)
-            {
-                return this.dataList[0];
-            }
-
-            if (dt >= this.dataList[this.dataList.Count - 1].dt)
-            {
-                return this.dataList[this.dataList.Count - 1];
-            }
-
-            // This needs dataList sorted by time. A zero-length query range divides by zero. The
-            // list also holds samples read back before the query range, so the first guess is
-            // kept at 1 or more for the walk below to start.
-            Int32 idx = Math.Max(1, (Int32)((this.dataList.Count * (dt - this.mQueryBegin).TotalMilliseconds) / ((mQueryEnd - this.mQueryBegin).TotalMilliseconds)));
-            // If the estimate falls at 0 or at the last index, the loop never runs and that row is
-            // returned as it stands.
-            while (0 < idx && idx < (this.dataList.Count - 1))
-            {
-                if (dt == this.dataList[idx].dt)
+                // When the list is empty the method returns null, so callers must handle null.
+                if (this.dataList.Count == 0)
                 {
-                    return this.dataList[idx];
+                    return null;
                 }
-                else if (dt >= this.dataList[idx - 1].dt && dt <= this.dataList[idx + 1].dt)
+
+                // A time outside the loaded data snaps to the first or the last row.
+                if (dt <= this.dataList[0].dt)
                 {
-                    if (dt < this.dataList[idx].dt)
+                    return this.dataList[0];
+                }
+
+                if (dt >= this.dataList[this.dataList.Count - 1].dt)
+                {
+                    return this.dataList[this.dataList.Count - 1];
+                }
+
+                // This needs dataList sorted by time. The list can hold samples outside the
+                // query range (read back before it, or from a range not yet rebuilt), and a
+                // zero-length range gives no estimate, so the first guess is kept between 1 and
+                // Count - 2 for the walk below to compare both neighbours; the walk never
+                // reaches the ends.
+                Int32 idx = Math.Max(1, Math.Min(this.dataList.Count - 2, (Int32)((this.dataList.Count * (dt - this.mQueryBegin).TotalMilliseconds) / ((mQueryEnd - this.mQueryBegin).TotalMilliseconds))));
+                while (0 < idx && idx < (this.dataList.Count - 1))
+                {
+                    if (dt == this.dataList[idx].dt)
                     {
-                        if (Math.Abs((dt - this.dataList[idx].dt).TotalMilliseconds) < Math.Abs((dt - this.dataList[idx - 1].dt).TotalMilliseconds))
+                        return this.dataList[idx];
+                    }
+                    else if (dt >= this.dataList[idx - 1].dt && dt <= this.dataList[idx + 1].dt)
+                    {
+                        if (dt < this.dataList[idx].dt)
                         {
-                            return this.dataList[idx];
+                            if (Math.Abs((dt - this.dataList[idx].dt).TotalMilliseconds) < Math.Abs((dt - this.dataList[idx - 1].dt).TotalMilliseconds))
+                            {
+                                return this.dataList[idx];
+                            }
+                            else
+                            {
+                                return this.dataList[idx - 1];
+                            }
                         }
                         else
                         {
-                            return this.dataList[idx - 1];
+                            if (Math.Abs((dt - this.dataList[idx].dt).TotalMilliseconds) < Math.Abs((dt - this.dataList[idx + 1].dt).TotalMilliseconds))
+                            {
+                                return this.dataList[idx];
+                            }
+                            else
+                            {
+                                return this.dataList[idx + 1];
+                            }
                         }
+                    }
+                    else if (dt < this.dataList[idx - 1].dt)
+                    {
+                        --idx;
                     }
                     else
                     {
-                        if (Math.Abs((dt - this.dataList[idx].dt).TotalMilliseconds) < Math.Abs((dt - this.dataList[idx + 1].dt).TotalMilliseconds))
-                        {
-                            return this.dataList[idx];
-                        }
-                        else
-                        {
-                            return this.dataList[idx + 1];
-                        }
+                        ++idx;
                     }
                 }
-                else if (dt < this.dataList[idx - 1].dt)
-                {
-                    --idx;
-                }
-                else
-                {
-                    ++idx;
-                }
-            }
 
-            return this.dataList[idx];
+                return this.dataList[idx];
+            }
         }
 
         /// <summary>
@@ -316,22 +321,25 @@ namespace BioTagger
         /// <returns></returns>
         public DeviceData[] GetData(DateTime begin, DateTime end)
         {
-            // The list is read without a lock while the worker may be rebuilding it.
-            if (begin == this.mQueryBegin && end == this.mQueryEnd)
+            // The list is locked while it is read, so the worker cannot rebuild it meanwhile.
+            lock (this.dataList)
             {
-                return this.dataList.ToArray();
-            }
-            else
-            {
-                List<DeviceData> list = new List<DeviceData>();
-                foreach (var item in this.dataList)
+                if (begin == this.mQueryBegin && end == this.mQueryEnd)
                 {
-                    if (item.dt >= begin && item.dt <= end)
-                    {
-                        list.Add(item);
-                    }
+                    return this.dataList.ToArray();
                 }
-                return list.ToArray();
+                else
+                {
+                    List<DeviceData> list = new List<DeviceData>();
+                    foreach (var item in this.dataList)
+                    {
+                        if (item.dt >= begin && item.dt <= end)
+                        {
+                            list.Add(item);
+                        }
+                    }
+                    return list.ToArray();
+                }
             }
         }
         #endregion
@@ -346,7 +354,10 @@ namespace BioTagger
         {
             if (!this.mCancelled)
             {
-                this.CreateDataList();
+                lock (this.dataList)
+                {
+                    this.CreateDataList();
+                }
             }
             if (!this.mCancelled && this.DelegateAsyncLoaded != null && this.dataList.Count > 0)
             {
@@ -356,9 +367,14 @@ namespace BioTagger
             {
                 this.DelegateAllLoaded(this, mQueryBegin, mQueryEnd);
             }
-            // The lock is freed last, after the callbacks have returned.
+            // The lock is freed last, after the callbacks have returned. A range asked for while
+            // this load ran cancelled it, so that range is loaded now.
             this.mFinished = true;
             this.mLock = false;
+            if (this.mCancelled)
+            {
+                this.AsyncRead();
+            }
         }
 
         protected abstract void CreateDataList();

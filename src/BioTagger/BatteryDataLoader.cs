@@ -73,6 +73,7 @@ namespace BioTagger
                             p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         }
                         g.DrawLine(p, 0, y, width, y);
+                        p.Dispose();
                     }
 
                     for (int i = 1; i < lis.Length; i++)
@@ -115,6 +116,12 @@ namespace BioTagger
                         System.Console.WriteLine("i={0}", i);
                         BatteryData prev = (BatteryData)lis[i - 1];
                         BatteryData curr = (BatteryData)lis[i];
+                        // A sample without a scale (an empty field, or a current-format sample)
+                        // gives no level, so it is not joined.
+                        if (prev.scale == 0 || curr.scale == 0)
+                        {
+                            continue;
+                        }
                         float x0 = width * DateTimeUtils.GetRateFromDateTime(prev.dt, begin, end);
                         float x1 = width * DateTimeUtils.GetRateFromDateTime(curr.dt, begin, end);
                         // level 퍼센트로 보므로 배터리 잔량의 범위가 0-100이다.

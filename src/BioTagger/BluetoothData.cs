@@ -13,7 +13,7 @@ namespace BioTagger
         /// Comma-separated values grouped as pairs [name, address]
         /// or, when the count is not even but divisible by three, as triples.
         /// </summary>
-        public string[][] value { get; internal set; }
+        public string[][] value { get; internal set; } = new string[0][];
 
         private string mHintValue = "";
 
@@ -32,7 +32,7 @@ namespace BioTagger
                     list.Add(new string[] { lis[i], lis[i + 1] });
                     hintList.Add(string.Format("{0} <{1}>", lis[i], lis[i + 1]));
                 }
-                // If the count is neither even nor a multiple of three, value stays null and the
+                // If the count is neither even nor a multiple of three, value stays empty and the
                 // hint stays empty.
                 this.value = list.ToArray();
                 this.mHintValue = string.Join("\n", hintList.ToArray());

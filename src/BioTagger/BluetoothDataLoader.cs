@@ -48,7 +48,6 @@ namespace BioTagger
                             x1 = width * DateTimeUtils.GetRateFromDateTime(curr.dt.AddSeconds(60), begin, end);
                         }
                         string[][] values = curr.value;
-                        // A scan whose value is null throws here.
                         for (int j = 0; j < values.Length; j++)
                         {
                             // Each device takes a 25-pixel row: the name at the top and the
@@ -71,6 +70,7 @@ namespace BioTagger
                     }
                 }
             }
+            font.Dispose();
         }
     }
 }

@@ -87,6 +87,7 @@ namespace BioTagger
                             pen.DashStyle = DashStyle.Dash;
                         }
                         g.DrawLine(pen, 0, y, width, y);
+                        pen.Dispose();
                     }
 
                     // Points are joined without any check for time gaps.

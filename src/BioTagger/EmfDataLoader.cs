@@ -61,6 +61,7 @@ namespace BioTagger
                             pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         }
                         g.DrawLine(pen, (Single)0, fromY, width, fromY);
+                        pen.Dispose();
                     }
 
                     // データポイント

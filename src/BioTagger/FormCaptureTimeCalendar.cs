@@ -505,7 +505,10 @@ namespace BioTagger
 								                   (int)( y + block_h ) - 5,
 								                   (int)block_w - 1,
 								                   5 );
-                            g.FillRectangle( new SolidBrush( ControlPaint.Light(Color.Yellow, 1.3f) ), rect1 );
+                            using ( SolidBrush lightBrush = new SolidBrush( ControlPaint.Light(Color.Yellow, 1.3f) ) )
+                            {
+                                g.FillRectangle( lightBrush, rect1 );
+                            }
                         }
                     }
                 }
@@ -661,7 +664,11 @@ namespace BioTagger
 		    // below the box.
 		    LinearGradientBrush br = new LinearGradientBrush( new Point(0, rect.Top), new Point(0, rect.Bottom+5), Color.White, color );
 		    g.FillRectangle( br,    rect );
-            g.DrawRectangle( new Pen(color), rect);
+            using ( Pen pen = new Pen(color) )
+            {
+                g.DrawRectangle( pen, rect );
+            }
+            br.Dispose();
 
             // Boxes of 4 pixels or narrower get no text.
             if (rect.Width > 4)
@@ -678,6 +685,7 @@ namespace BioTagger
                     g.DrawString(labelTarget, font, Brushes.Black, rect2);
                 }
             }
+            font.Dispose();
         }
 
         /// <summary>
@@ -714,7 +722,10 @@ namespace BioTagger
                                 Rectangle rect1 = new Rectangle( (int)x, (int)y, (int)block_w-1, (int)block_h-1 );
                                 // The fill is semi-transparent (alpha 48) so the bars and labels
                                 // underneath stay visible.
-                                g.FillRectangle( new SolidBrush( Color.FromArgb(48, 0, 0x33, 0xff)), rect1 );
+                                using ( SolidBrush selectionBrush = new SolidBrush( Color.FromArgb(48, 0, 0x33, 0xff)) )
+                                {
+                                    g.FillRectangle( selectionBrush, rect1 );
+                                }
                             }
                         }
                     }

@@ -248,15 +248,21 @@ namespace BioTagger
                     DateTime dt;
                     if(columnDict.ContainsKey("Timestamp"))
                     {
-                        // The TryParseExact result is not checked. On failure dt is
-                        // DateTime.MinValue, which is then formatted like any other date.
-                        DateTime.TryParseExact(csvLine[columnDict["Timestamp"]], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+                        // A date that matches no format returns an empty string, as in the
+                        // Logbot branch.
+                        if (!DateTime.TryParseExact(csvLine[columnDict["Timestamp"]], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt))
+                        {
+                            return "";
+                        }
                     }
                     else
                     {
                         // Without a Timestamp column, the Date and Time columns are joined with a
                         // single space to match the formats above.
-                        DateTime.TryParseExact(csvLine[columnDict["Date"]] + " " + csvLine[columnDict["Time"]], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+                        if (!DateTime.TryParseExact(csvLine[columnDict["Date"]] + " " + csvLine[columnDict["Time"]], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt))
+                        {
+                            return "";
+                        }
                     }
                     timestamp = DateTimeUtils.UtcDatetimeToString(dt);
                 }

@@ -654,7 +654,10 @@ namespace BioTagger
                                 {
                                     transaction.Rollback();
                                     progress_form.Ask(() => MessageBox.Show("Label import failed due to exception: " + ex.ToString()));
-                                    throw;
+                                    // The failure ends the import as aborted and closes the progress
+                                    // window, so nothing is reported as imported.
+                                    abort = true;
+                                    progress_form.BeginInvoke(new Action(() => progress_form.Close()));
                                 }
                             }
                         });

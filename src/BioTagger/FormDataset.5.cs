@@ -67,18 +67,20 @@ namespace BioTagger {
 							state = new LabelExportState { filepath = filepath, settings = settings, total = total, owner = this }
 						}
 					};
-					new Thread(worker.Run).Start();
+					Thread writer = new Thread(worker.Run);
+					writer.Start();
 
 					// Show progress form
 					progress_form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 					// ShowDialog blocks here until the progress form closes; the export itself
-					// runs on the worker thread meanwhile.
+					// runs on the worker thread meanwhile, and the join waits for it to finish.
 					progress_form.ShowDialog();
+					writer.Join();
 					abort = worker.progressScope.state.abort;
 				}
 			}
 
-			// abort is shared with the writer thread, and is read once the dialog has closed.
+			// abort is shared with the writer thread, and is read once that thread has ended.
 			if(abort) {
 				if(File.Exists(filepath)) {
 					File.Delete(filepath);

@@ -470,13 +470,12 @@ namespace BioTagger
 
                             try
                             {
-                                // If no timestamp can be built, the rest of this file is dropped,
-                                // not only this line.
+                                // If no timestamp can be built, this line is skipped.
                                 rawTimestampString = BuildTimestamp(row, columnMap);
                             }
                             catch (Exception)
                             {
-                                break;
+                                continue;
                             }
 
                             DateTime timestamp;
@@ -545,28 +544,29 @@ namespace BioTagger
                 // the first hour read sets both.
                 loggerVideoTimestamps[logger] = new List<DateTime> { DateTime.MaxValue, DateTime.MinValue };
             }
-            for (int i = 0; i < animals.Count; i++)
+            // Each logger of this import is handled once, also when two files share an animal tag.
+            foreach (int logger in loggerTimestamps.Keys)
             {
                 // A logger whose file had no valid lines keeps MaxValue and MinValue as its start
                 // and stop.
-                foreach (DateTime t in loggerTimestamps[animalLoggers[animals[i]]])
+                foreach (DateTime t in loggerTimestamps[logger])
                 {
-                    if (t < loggerVideoTimestamps[animalLoggers[animals[i]]][0])
+                    if (t < loggerVideoTimestamps[logger][0])
                     {
-                        loggerVideoTimestamps[animalLoggers[animals[i]]][0] = t;
+                        loggerVideoTimestamps[logger][0] = t;
                     }
-                    if (t > loggerVideoTimestamps[animalLoggers[animals[i]]][1])
+                    if (t > loggerVideoTimestamps[logger][1])
                     {
-                        loggerVideoTimestamps[animalLoggers[animals[i]]][1] = t;
+                        loggerVideoTimestamps[logger][1] = t;
                     }
 
                     // capture_times gets only the hours not already stored for this logger.
-                    if (!loggerTimestampsData[animalLoggers[animals[i]]].Contains(t))
+                    if (!loggerTimestampsData[logger].Contains(t))
                     {
                         query = @"INSERT INTO capture_times (logger_id, date_hour_timestamp) VALUES (@loggerId, @timestamp)";
                         using (SQLiteCommand cmd = new SQLiteCommand(query, start_form.datasetConnection, tra))
                         {
-                            cmd.Parameters.AddWithValue("loggerId", animalLoggers[animals[i]]);
+                            cmd.Parameters.AddWithValue("loggerId", logger);
                             cmd.Parameters.AddWithValue("timestamp", DateTimeUtils.UtcDatetimeToString(t));
                             cmd.ExecuteNonQuery();
                         }
@@ -576,9 +576,9 @@ namespace BioTagger
                 query = @"UPDATE logging_devices SET date_hour_stt = @stt, date_hour_stp = @stp WHERE logger_id = @loggerId";
                 using (SQLiteCommand cmd = new SQLiteCommand(query, start_form.datasetConnection, tra))
                 {
-                    cmd.Parameters.AddWithValue("loggerId", animalLoggers[animals[i]]);
-                    cmd.Parameters.AddWithValue("stt", DateTimeUtils.UtcDatetimeToString(loggerVideoTimestamps[animalLoggers[animals[i]]][0]));
-                    cmd.Parameters.AddWithValue("stp", DateTimeUtils.UtcDatetimeToString(loggerVideoTimestamps[animalLoggers[animals[i]]][1]));
+                    cmd.Parameters.AddWithValue("loggerId", logger);
+                    cmd.Parameters.AddWithValue("stt", DateTimeUtils.UtcDatetimeToString(loggerVideoTimestamps[logger][0]));
+                    cmd.Parameters.AddWithValue("stp", DateTimeUtils.UtcDatetimeToString(loggerVideoTimestamps[logger][1]));
                     cmd.ExecuteNonQuery();
                 }
             }
@@ -737,8 +737,10 @@ namespace BioTagger
 
                                     using (FileStream f = new FileStream(filepath, FileMode.Create, FileAccess.Write))
                                     {
-                                        Bitmap img = BitmapConverter.ToBitmap(frame);
-                                        img.Save(f, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                        using (Bitmap img = BitmapConverter.ToBitmap(frame))
+                                        {
+                                            img.Save(f, System.Drawing.Imaging.ImageFormat.Jpeg);
+                                        }
                                     }
                                     // Every saved frame goes on the rollback list, so a cancelled
                                     // import removes it again.
@@ -749,6 +751,8 @@ namespace BioTagger
                                 }
                                 current = current.AddSeconds(incr);
                             }
+                            frame.Dispose();
+                            capture1.Dispose();
                         }
                         // Any earlier row for the same animal and span is replaced. A missing AVI
                         // still records a video row with frame_count 0.

@@ -510,9 +510,10 @@ namespace BioTagger
 
             internal void Run() {
                 for (int i = 0; i < this.progressScope.state.substrings.Length; i++) {
-                    // Tables whose count entry is zero are skipped, so no empty file is created
-                    // for them. counts must have at least as many entries as substrings.
-                    if (this.progressScope.state.counts[i] > 0) {
+                    // Tables whose count entry is zero, and all tables after a cancel, are skipped,
+                    // so no empty file is created for them. counts must have at least as many
+                    // entries as substrings.
+                    if (!this.progressScope.state.abort && this.progressScope.state.counts[i] > 0) {
                         // logger_id is left out of both the header and the rows. If the table has
                         // no such column, column 1 stays excluded by this default.
                         int loggerIdColumn = 1;
@@ -944,6 +945,7 @@ namespace BioTagger
                                             if (this.progressScope.progress_form.abort_transaction)
                                             {
                                                 this.progressScope.state.abort = true;
+                                                break;
                                             }
                                             else
                                             {

@@ -193,10 +193,10 @@ namespace BioTagger
                 {
                     // Under an hour the value is split into minutes and seconds, at an hour or
                     // more into hours and minutes. Example: 90.5 minutes gives h = 1.508 and m =
-                    // 30.5, shown as "1 h 31 m": the hours are truncated, the minutes rounded.
+                    // 30.5, shown as "1 h 30 m": both parts are truncated.
                     Double h = sum / 60;
                     Double m = sum % 60;
-                    timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
+                    timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", Math.Floor(m)) + " m";
                 }
                 // totalCount is at least 1 here, because a group only exists once a label was
                 // added to it.
@@ -211,7 +211,7 @@ namespace BioTagger
                 {
                     Double h = avg / 60;
                     Double m = avg % 60;
-                    avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
+                    avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", Math.Floor(m)) + " m";
                 }
                 // When totalTime is zero, for example when every label has zero length, this
                 // division yields NaN rather than throwing.
@@ -245,7 +245,7 @@ namespace BioTagger
                         {
                             Double h = sum / 60;
                             Double m = sum % 60;
-                            timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
+                            timeString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", Math.Floor(m)) + " m";
                         }
                         avg = sum / mmGroupedInfoList[s1][s2][0];
                         if (avg < 60)
@@ -257,7 +257,7 @@ namespace BioTagger
                         {
                             Double h = avg / 60;
                             Double m = avg % 60;
-                            avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", m) + " m";
+                            avgString = string.Format("{0:0}", Math.Floor(h)) + " h " + string.Format("{0:0}", Math.Floor(m)) + " m";
                         }
                         totalRate = mmGroupedInfoList[s1][s2][1] / totalTime;
                         // The " + " prefix marks a sub row. UpdateSublist finds the parent group
@@ -296,10 +296,11 @@ namespace BioTagger
 
         private void UpdateSublist()
         {
-            // Indexes 0 and 1 are the header and separator rows, so they never select a group.
+            // Indexes 0 and 1 are the header and separator rows, so they never select a group;
+            // the label list is emptied either way, so it never shows an old grouping.
+            ListBoxLabelList.Items.Clear();
             if (ListBoxLabelStatistics.SelectedIndex > 1)
             {
-                ListBoxLabelList.Items.Clear();
                 var subgroup = "";
                 // The row text is parsed back into a key: the text before the first '|', trimmed,
                 // which is the padded key written in the first column.
@@ -362,8 +363,9 @@ namespace BioTagger
 
         private void ListBoxLabelList_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            // Rows 0 and 1 are the header and separator.
-            if (ListBoxLabelList.SelectedIndex > 1)
+            // Rows 0 and 1 are the header and separator; a sub-group name row has no '|' and no
+            // label to jump to.
+            if (ListBoxLabelList.SelectedIndex > 1 && ListBoxLabelList.Text.Contains("|"))
             {
                 // Relies on the row layout from UpdateSublist: tokens 0 and 1 are the begin date
                 // and time, and the last token is the "hh:mm:ss.fff" duration.

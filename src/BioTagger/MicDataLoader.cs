@@ -52,15 +52,16 @@ namespace BioTagger
                         // Each frame is drawn 3 seconds wide.
                         toX = width * DateTimeUtils.GetRateFromDateTime(item.dt.AddMilliseconds(3000), begin, end);
 
-                        // Only the first 12 values are drawn, so idx never reaches 12 and the
-                        // second colour map is never used. Row height divides by the value count,
-                        // so a 13-value frame leaves the bottom 1/13 empty.
-                        for (Int32 idx = 0; idx < 12; idx++)
+                        // Every value gets a row; index 12 uses the second colour map.
+                        for (Int32 idx = 0; idx < item.values.Length; idx++)
                         {
                             Color color = idx != 12 ? heatmapRng.GetColor(item.values[idx]) : heatmapDB.GetColor(item.values[idx]);
                             fromY = ((Single)idx / (Single)item.values.Length) * height;
                             toY = ((Single)(idx + 1) / (Single)item.values.Length) * height;
-                            g.FillRectangle(new SolidBrush(color), fromX, fromY, toX - fromX, toY - fromY);
+                            using (SolidBrush brush = new SolidBrush(color))
+                            {
+                                g.FillRectangle(brush, fromX, fromY, toX - fromX, toY - fromY);
+                            }
                         }
                     }
                 }

@@ -113,6 +113,9 @@ namespace BioTagger
                         y = CalcY(data.acty, (float)range, height);
                         g.DrawLine(Pens.Black, x, y, x2, y);
                     }
+                    pen.Dispose();
+                    font.Dispose();
+                    fontBrush.Dispose();
                 }
             }
         }

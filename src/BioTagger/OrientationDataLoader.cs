@@ -52,6 +52,7 @@ namespace BioTagger
                             p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
                         }
                         g.DrawLine(p, 0, y, width, y);
+                        p.Dispose();
                     }
 
                     for (int i = 1; i < dd.Length; i++)

@@ -87,6 +87,7 @@ namespace BioTagger
                     }
                 }
             }
+            font.Dispose();
         }
     }
 }

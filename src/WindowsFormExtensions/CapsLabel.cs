@@ -35,10 +35,12 @@ namespace WindowsFormExtensions
             base.OnPaintBackground(pevent);
 
             Rectangle CapsRect = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-            // Brushes created here are not disposed.
-            pevent.Graphics.FillRectangle(new SolidBrush(this.BackColor), CapsRect);
-            CapsRect.Width = 10;
-            pevent.Graphics.FillRectangle(new SolidBrush(CapsColor), CapsRect);
+            using (SolidBrush backBrush = new SolidBrush(this.BackColor), capsBrush = new SolidBrush(CapsColor))
+            {
+                pevent.Graphics.FillRectangle(backBrush, CapsRect);
+                CapsRect.Width = 10;
+                pevent.Graphics.FillRectangle(capsBrush, CapsRect);
+            }
         }
     }
 }

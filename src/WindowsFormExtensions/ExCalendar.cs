@@ -55,7 +55,7 @@ namespace WindowsFormExtensions
 
         public ExCalendar() : base()
         {
-            mSelectedDate = DateTime.Now;
+            Today = DateTime.Now;
             mCurrentCheckingDate = new HashSet<DateTime>();
             mAllCheckingDate = new HashSet<DateTime>();
         }
@@ -72,19 +72,17 @@ namespace WindowsFormExtensions
                 if (e.X < HEADER_HEIGHT) // 戻る
                 {
                     mFirstDate = mFirstDate.AddMonths(-1);
-                    // The events are raised without a null check, so a click throws unless a
-                    // handler is attached.
-                    MonthChanged(this, EventArgs.Empty);
+                    MonthChanged?.Invoke(this, EventArgs.Empty);
                 }
                 else if (this.Width - HEADER_HEIGHT <= e.X) // 進む
                 {
                     mFirstDate = mFirstDate.AddMonths(1);
-                    MonthChanged(this, EventArgs.Empty);
+                    MonthChanged?.Invoke(this, EventArgs.Empty);
                 }
                 else // 今日
                 {
                     mSelectedDate = DateTime.Now;
-                    DateChanged(this, EventArgs.Empty);
+                    DateChanged?.Invoke(this, EventArgs.Empty);
 
                     // Switching the shown month raises MonthChanged only when the month actually
                     // differs.
@@ -92,17 +90,17 @@ namespace WindowsFormExtensions
                     if (calendarDate1 != mFirstDate) 
                     {
                         mFirstDate = calendarDate1;
-                        MonthChanged(this, EventArgs.Empty);
+                        MonthChanged?.Invoke(this, EventArgs.Empty);
                     }
                 }
 
                 UpdateCalendar();
                 this.Invalidate();
             }
-            else if (e.Y >= HEADER_HEIGHT + ITEMS_HEIGHT) // 日付部分でクリック
+            else if (e.Y >= HEADER_HEIGHT + ITEMS_HEIGHT && e.Y < HEADER_HEIGHT + 7 * ITEMS_HEIGHT && e.X < ITEMS_OFFSET_X + 7 * ITEMS_WIDTH) // 日付部分でクリック
             {
-                // Cell index within the 6x7 grid. For a click at (60,90): row (90-60)/20=1, column
-                // (60-3)/28=2, index 9.
+                // Cell index within the 6x7 grid; clicks right of or below the grid select nothing.
+                // For a click at (60,90): row (90-60)/20=1, column (60-3)/28=2, index 9.
                 int index = ((e.Y - HEADER_HEIGHT - ITEMS_HEIGHT) / ITEMS_HEIGHT) * 7 + ((e.X - ITEMS_OFFSET_X) / ITEMS_WIDTH);
 
                 DateTime date = mFirstDate;
@@ -111,11 +109,11 @@ namespace WindowsFormExtensions
                 date = date.AddDays(-(int)date.DayOfWeek + index);
 
                 mSelectedDate = date;
-                DateChanged(this, EventArgs.Empty);
+                DateChanged?.Invoke(this, EventArgs.Empty);
                 // Clicking a grey overflow day moves the view to that day's month.
                 if (date.Month != mFirstDate.Month) {
                     mFirstDate = new DateTime(date.Year, date.Month, 1);
-                    MonthChanged(this, EventArgs.Empty);
+                    MonthChanged?.Invoke(this, EventArgs.Empty);
                 }
                 UpdateCalendar();
                 this.Invalidate();
@@ -166,7 +164,10 @@ namespace WindowsFormExtensions
                     {
                         Brush brush = Brushes.Black;
                         rect = new Rectangle(i * ITEMS_WIDTH + ITEMS_OFFSET_X, HEADER_HEIGHT, ITEMS_WIDTH, ITEMS_HEIGHT);
-                        g.DrawString(new string[] { "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat" }[i], new Font("Arial", 8), brush, rect, stringFormat);
+                        using (Font dayFont = new Font("Arial", 8))
+                        {
+                            g.DrawString(new string[] { "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat" }[i], dayFont, brush, rect, stringFormat);
+                        }
                     }
 
                     // days
@@ -188,7 +189,10 @@ namespace WindowsFormExtensions
                             }
                             else if (mAllCheckingDate != null && mAllCheckingDate.Contains(calendarDate))
                             {
-                                g.FillRectangle(new SolidBrush(ControlPaint.Light(Color.Yellow, 1.3f)), r);
+                                using (SolidBrush lightBrush = new SolidBrush(ControlPaint.Light(Color.Yellow, 1.3f)))
+                                {
+                                    g.FillRectangle(lightBrush, r);
+                                }
                             }
 
                             // 今日
@@ -204,6 +208,8 @@ namespace WindowsFormExtensions
                     }
                 }
             }
+
+            baseFont.Dispose();
 
             // Only the foreground buffer changes here; the screen updates on the next paint or
             // Draw.

@@ -96,6 +96,7 @@ namespace WindowsFormExtensions
             if (mClickable != null && mClickable[0].X <= e.X) { newCursor = Cursors.Hand; }
 
             this.Cursor = newCursor;
+            base.OnMouseMove(e);
         }
 
         protected override void OnMouseClick(MouseEventArgs e)
@@ -109,16 +110,15 @@ namespace WindowsFormExtensions
                     int btnYTop = mClickable[i].Y;
                     int btnYButtom = btnYTop + mClickable[i].Height;
 
-                    // Edges are inclusive, so a shared border between neighbouring buttons hits
-                    // both.
-                    if (btnXLeft <= e.X && e.X <= btnXRight && btnYTop <= e.Y && e.Y <= btnYButtom)
+                    // The right and bottom edges belong to the next button, so a shared border
+                    // hits only one.
+                    if (btnXLeft <= e.X && e.X < btnXRight && btnYTop <= e.Y && e.Y < btnYButtom)
                     {
                         if (mMinimizeBox && i == mClickable.Length - 1)
                         {
-                            // The toggle flips the state but does not call Invalidate here, unlike
-                            // the option branch.
                             mMinimize = !mMinimize;
                             if (OnMinimizeDelegate != null) { OnMinimizeDelegate(this, mMinimize); }
+                            Invalidate();
                         }
                         else
                         {
@@ -129,6 +129,7 @@ namespace WindowsFormExtensions
                     }
                 }
             }
+            base.OnMouseClick(e);
         }
 
         protected override void OnPaintBackground(PaintEventArgs pevent)
@@ -138,9 +139,12 @@ namespace WindowsFormExtensions
             // This repeats the CapsLabel fill. It is drawn again after base, so the buttons paint
             // over it.
             Rectangle CapsRect = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-            pevent.Graphics.FillRectangle(new SolidBrush(this.BackColor), CapsRect);
-            CapsRect.Width = 10;
-            pevent.Graphics.FillRectangle(new SolidBrush(CapsColor), CapsRect);
+            using (SolidBrush backBrush = new SolidBrush(this.BackColor), capsBrush = new SolidBrush(CapsColor))
+            {
+                pevent.Graphics.FillRectangle(backBrush, CapsRect);
+                CapsRect.Width = 10;
+                pevent.Graphics.FillRectangle(capsBrush, CapsRect);
+            }
 
             DrawClickable(pevent.Graphics);
         }
@@ -169,14 +173,14 @@ namespace WindowsFormExtensions
 
 
             Rectangle rect1 = new Rectangle(cx + 2, cy + 2, cw - 4, ch - 4);
-            g.DrawRectangle(new Pen(this.ForeColor), rect1);
+            using (Pen pen = new Pen(this.ForeColor)) { g.DrawRectangle(pen, rect1); }
 
             // The arrow points down when minimized and up when expanded; it is inset 4 to 5 pixels
             // from the box edges.
             Point[] points = mMinimize ?
                 new Point[] { new Point(cx + 4, cy + 5), new Point(cx + cw - 4, cy + 5), new Point(cx + cw / 2, cy + ch - 5) } :
                 new Point[] { new Point(cx + 4, cy + ch - 5), new Point(cx + cw - 4, cy + ch - 5), new Point(cx + cw / 2, cy + 5) };
-            g.FillPolygon(new SolidBrush(this.ForeColor), points, FillMode.Alternate);
+            using (SolidBrush brush = new SolidBrush(this.ForeColor)) { g.FillPolygon(brush, points, FillMode.Alternate); }
 
         }
 
@@ -195,14 +199,14 @@ namespace WindowsFormExtensions
             {
                 // A selection is matched by caption text, so duplicate captions highlight
                 // together.
-                g.FillRectangle(new SolidBrush(Color.FromArgb(80, Color.White)), rect2);
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(80, Color.White))) { g.FillRectangle(brush, rect2); }
             }
 
-            g.DrawRectangle(new Pen(this.ForeColor), rect2);
+            using (Pen pen = new Pen(this.ForeColor)) { g.DrawRectangle(pen, rect2); }
             // Widening the text box keeps the caption from wrapping or clipping inside the
             // measured width.
             rect2.Width += 10;
-            g.DrawString(caption, font, new SolidBrush(this.ForeColor), rect2);
+            using (SolidBrush brush = new SolidBrush(this.ForeColor)) { g.DrawString(caption, font, brush, rect2); }
         }
     }
 }

@@ -779,10 +779,11 @@ namespace BioTagger.BioTagger.utils
                                                         else if (raw_data_index % 1000 == 0)
                                                         {
                                                             // Within a logger, progress moves from its share
-                                                            // start by the fraction of rows read; for example
-                                                            // the second of 4 loggers halfway through gives 25 +
+                                                            // start by the fraction of rows read (each pass
+                                                            // reads ACC_SAMPLES_PER_SEC rows); for example the
+                                                            // second of 4 loggers halfway through gives 25 +
                                                             // 12.5 = 37 %.
-                                                            int progress_int = (int)(progressCount * increment + ((float)raw_data_index / raw_data_length * increment));
+                                                            int progress_int = (int)(progressCount * increment + ((float)raw_data_index * ACC_SAMPLES_PER_SEC / raw_data_length * increment));
 
                                                             progress_form.progressBar1.BeginInvoke((MethodInvoker)delegate
                                                             {
@@ -1208,9 +1209,8 @@ namespace BioTagger.BioTagger.utils
                         {
                             if (progress_form.IsHandleCreated && !progress_form.IsDisposed)
                             {
-                                // Closing the dialog lets ShowDialog return on the calling thread.
-                                // The commit or rollback below may still be running at that
-                                // moment.
+                                // Closing the dialog lets ShowDialog return on the calling thread,
+                                // which then waits for the commit or rollback below.
                                 progress_form.BeginInvoke((MethodInvoker)delegate
                                 {
                                     progress_form.Close();
@@ -1239,10 +1239,11 @@ namespace BioTagger.BioTagger.utils
             });
             worker.Start();
 
-            // ShowDialog blocks until the worker closes the form, which is why the return value
-            // reflects the finished run.
+            // ShowDialog blocks until the worker closes the form; the join waits for its commit or
+            // rollback, so the return value reflects the finished run.
             progress_form.StartPosition = FormStartPosition.CenterParent;
             progress_form.ShowDialog();
+            worker.Join();
 
             return abort;
         }
@@ -2048,7 +2049,7 @@ namespace BioTagger.BioTagger.utils
         private float ManhattanDistance(byte index1, byte index2)
         {
             float dlat = (latitude_buffer[index2] - latitude_buffer[index1]);
-            float dlon = (longitude_buffer[index2] - longitude_buffer[index1]);
+            float dlon = (longitude_buffer[index2] - longitude_buffer[index1]) * (float)(Math.Cos(DEG_TO_RAD * (latitude_buffer[index1])));
             return (float)(DEG_LEN) * (float)(Math.Abs(dlon) + Math.Abs(dlat));
         }
 
