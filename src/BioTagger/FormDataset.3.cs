@@ -638,6 +638,12 @@ namespace BioTagger
                                         // ShowDialog blocks this method until the progress form
                                         // closes, so the later commit or rollback waits for it.
                                         progress_form.ShowDialog();
+                                        // The worker is waited for, so the commit or rollback
+                                        // below never overlaps its deletes.
+                                        while (worker.running)
+                                        {
+                                            Thread.Sleep(50);
+                                        }
                                         abort = worker.progressScope.formScope.transactionScope.state.abort;
                                     }
                                 }

@@ -136,6 +136,12 @@ namespace BioTagger
                                             new Thread(worker.Run).Start();
                                             progress_form.StartPosition = FormStartPosition.CenterParent;
                                             progress_form.ShowDialog();
+                                            // The worker is waited for, so the commit or
+                                            // rollback below never overlaps its deletes.
+                                            while (worker.running)
+                                            {
+                                                Thread.Sleep(50);
+                                            }
                                             abort = worker.progressScope.formScope.transactionScope.state.abort;
                                         }
                                     }
@@ -765,6 +771,10 @@ namespace BioTagger
                     new Thread(worker.Run).Start();
                     progress_form.StartPosition = FormStartPosition.CenterParent;
                     progress_form.ShowDialog();
+                    while (worker.running)
+                    {
+                        Thread.Sleep(50);
+                    }
                     abort = worker.progressScope.state.abort;
                 }
             }

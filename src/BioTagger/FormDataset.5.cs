@@ -67,15 +67,17 @@ namespace BioTagger {
 							state = new LabelExportState { filepath = filepath, settings = settings, total = total, owner = this }
 						}
 					};
-					Thread writer = new Thread(worker.Run);
-					writer.Start();
+					new Thread(worker.Run).Start();
 
 					// Show progress form
 					progress_form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 					// ShowDialog blocks here until the progress form closes; the export itself
-					// runs on the worker thread meanwhile, and the join waits for it to finish.
+					// runs on the worker thread meanwhile, and is waited for if the form closes
+					// first.
 					progress_form.ShowDialog();
-					writer.Join();
+					while(worker.running) {
+						Thread.Sleep(50);
+					}
 					abort = worker.progressScope.state.abort;
 				}
 			}
