@@ -206,7 +206,7 @@ namespace BioTagger
         /// <summary>
         /// カレンダーの日付変更時の処理を行います.
         /// </summary>
-        private void exCallendar1_DateChanged(object sender, EventArgs e)
+        private void exCalendar1_DateChanged(object sender, EventArgs e)
         {
 			// Both pickers move to the newly selected day and keep their own time of day.
 			DateTime date      = this.exCalendar1.Today;
@@ -224,7 +224,7 @@ namespace BioTagger
         /// <summary>
         /// カレンダーの月送り処理を行います.
         /// </summary>
-        private void exCallendar1_MonthChanged(object sender, EventArgs e)
+        private void exCalendar1_MonthChanged(object sender, EventArgs e)
         {
         }
 
@@ -1015,8 +1015,8 @@ namespace BioTagger
 			this.exCalendar1.Size = new Size(202, 220);
 			this.exCalendar1.TabIndex = 12;
 			this.exCalendar1.Today = new DateTime(2011, 9, 7, 10, 1, 11, 218);
-			this.exCalendar1.DateChanged += new EventHandler(this.exCallendar1_DateChanged);
-			this.exCalendar1.MonthChanged += new EventHandler(this.exCallendar1_MonthChanged);
+			this.exCalendar1.DateChanged += new EventHandler(this.exCalendar1_DateChanged);
+			this.exCalendar1.MonthChanged += new EventHandler(this.exCalendar1_MonthChanged);
 			// 
 			// PanelTimeSelector
 			// 

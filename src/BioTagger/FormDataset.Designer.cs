@@ -166,7 +166,7 @@ namespace BioTagger
             this.LogbotFormatButton1.TabIndex = 6;
             this.LogbotFormatButton1.Text = "Show Format";
             this.LogbotFormatButton1.UseVisualStyleBackColor = true;
-            this.LogbotFormatButton1.Click += new System.EventHandler(this.button2_Click);
+            this.LogbotFormatButton1.Click += new System.EventHandler(this.LogbotFormatButton1_Click);
             // 
             // ImportVideosCheckBox
             // 
@@ -208,7 +208,7 @@ namespace BioTagger
             this.AxyFormatButton1.TabIndex = 4;
             this.AxyFormatButton1.Text = "Show Format";
             this.AxyFormatButton1.UseVisualStyleBackColor = true;
-            this.AxyFormatButton1.Click += new System.EventHandler(this.button1_Click);
+            this.AxyFormatButton1.Click += new System.EventHandler(this.AxyFormatButton1_Click);
             // 
             // ImportAxytrekButton
             // 

@@ -38,7 +38,7 @@ namespace BioTagger
             double total = di.GetFiles("*.csv").Length;
             // This is the share of the bar for one file. With 4 CSV files each file is worth 25 %.
             // With no files the divisor is zero, but the loop then never runs.
-            double inc = (double)100 / total;
+            double inc = 100 / total;
             double progress;
             double total_lines = 0;
 
@@ -516,7 +516,7 @@ namespace BioTagger
                 }
 
                 // Once a file is done, the bar snaps to the whole-file share.
-                progress = (double)((++count / total) * 100);
+                progress = (++count / total) * 100;
                 try
                 {
                     if (progress_form.IsHandleCreated && !progress_form.IsDisposed)
@@ -677,7 +677,7 @@ namespace BioTagger
                             break;
                         }
 
-                        progress = (int)(((double)(++counter) / total_expected) * 100);
+                        progress = (int)((++counter / total_expected) * 100);
                         try
                         {
                             if (progress_form.IsHandleCreated && !progress_form.IsDisposed)

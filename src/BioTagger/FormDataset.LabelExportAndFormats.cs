@@ -154,11 +154,11 @@ namespace BioTagger {
 			}
 		}
 
-		private void button1_Click(object sender, EventArgs e) {
+		private void AxyFormatButton1_Click(object sender, EventArgs e) {
 			ShowAxytrekExample();
 		}
 
-		private void button2_Click(object sender, EventArgs e) {
+		private void LogbotFormatButton1_Click(object sender, EventArgs e) {
 			ShowLogbotExample();
 		}
 

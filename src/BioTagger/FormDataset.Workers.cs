@@ -18,20 +18,16 @@ namespace BioTagger
         {
             public FormDeleteAnimalData delete_form;
 
-            public FormDataset.AnimalDeleteTransactionScope transactionScope;
+            public AnimalDeleteTransactionScope transactionScope;
         }
 
         private sealed class AnimalDeleteProgressScope
         {
             public FormProgressBar progress_form;
 
-            public FormDataset.AnimalDeleteFormScope formScope;
+            public AnimalDeleteFormScope formScope;
 
             public Action closeAction;
-
-            public AnimalDeleteProgressScope()
-            {
-            }
 
             internal void CloseProgressForm()
             {
@@ -56,18 +52,13 @@ namespace BioTagger
         private sealed class AnimalDeleteProgressUpdate
         {
             public int progress;
-            public FormDataset.AnimalDeleteWorker worker;
+            public AnimalDeleteWorker worker;
             public Action updateAction;
-
-            public AnimalDeleteProgressUpdate()
-            {
-            }
 
             internal void UpdateProgress()
             {
                 this.worker.progressScope.progress_form.progressBar1.Value = this.progress;
-                int value = this.progress;
-                this.worker.progressScope.progress_form.progressLabel.Text = value.ToString() + " %";
+                this.worker.progressScope.progress_form.progressLabel.Text = this.progress.ToString() + " %";
             }
         }
 
@@ -78,7 +69,7 @@ namespace BioTagger
         private sealed class AnimalDeleteTransactionScope
         {
             public SQLiteTransaction tra;
-            public FormDataset.AnimalDeleteState state;
+            public AnimalDeleteState state;
 
         }
 
@@ -89,12 +80,12 @@ namespace BioTagger
         private sealed class AnimalDeleteWorker
         {
             public bool running;
-            public FormDataset.AnimalDeleteProgressScope progressScope;
+            public AnimalDeleteProgressScope progressScope;
             internal void Run()
             {
                 // Progress is i / count × 100, truncated. With 4 animals the bar shows 0, 25, 50
                 // and 75, and it never reaches 100 inside the loop.
-                double total = (double)this.progressScope.formScope.delete_form.SelectedAnimalIndices.Count;
+                double total = this.progressScope.formScope.delete_form.SelectedAnimalIndices.Count;
                 int progress = 0;
                 for (int i = 0; i < this.progressScope.formScope.delete_form.SelectedAnimalIndices.Count; i++)
                 {
@@ -104,13 +95,13 @@ namespace BioTagger
                         // are only posted while it has a handle and is not disposed, and any
                         // failure from a race with closing is swallowed so that the delete itself
                         // goes on.
-                        if ((this.progressScope.progress_form).IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
+                        if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
                             if (this.progressScope.progress_form.abort_transaction)
                             {
                                 this.progressScope.formScope.transactionScope.state.abort = true;
                                 break;
                             }
-                            progress = (int)((double)i / total * 100.0);
+                            progress = (int)(i / total * 100.0);
                             try
                             {
                                 if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
@@ -119,18 +110,17 @@ namespace BioTagger
                                     this.progressScope.progress_form.progressBar1.BeginInvoke(new Action(() =>
                                     {
                                         this.progressScope.progress_form.progressBar1.Value = progress;
-                                        var label = this.progressScope.progress_form.progressLabel;
-                                        label.Text = progress.ToString() + " %";
+                                        this.progressScope.progress_form.progressLabel.Text = progress.ToString() + " %";
                                     }));
                                 }
 
                             }
-                            catch (Exception exception)
+                            catch (Exception)
                             {
                             }
                         }
                     }
-                    catch (Exception exception1)
+                    catch (Exception)
                     {
                     }
                     // Entries of -1 in the selection are skipped. The database delete goes through
@@ -156,19 +146,18 @@ namespace BioTagger
                 {
 
                     if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
                         // The close delegate is created once and kept in the scope, so the same
                         // Action is reused.
-                        Action p = this.progressScope.closeAction;
-                        if (p == null) {
-                            p = () => this.progressScope.progress_form.Close();
-                            this.progressScope.closeAction = p;
+                        Action action = this.progressScope.closeAction;
+                        if (action == null) {
+                            action = () => this.progressScope.progress_form.Close();
+                            this.progressScope.closeAction = action;
                         }
-                        formProgressBar.BeginInvoke(p);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception2)
+                catch (Exception)
                 {
                 }
                 // running is cleared last, after the close has been posted. Whoever waits on this
@@ -181,7 +170,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public FormDataset.AnimalDeleteTransactionScope transactionScope;
+            public AnimalDeleteTransactionScope transactionScope;
 
             public Action closeAction;
         }
@@ -193,18 +182,18 @@ namespace BioTagger
         private sealed class AnimalImageDeleteWorker
         {
             public bool running;
-            public FormDataset.AnimalImageDeleteProgressScope progressScope;
+            public AnimalImageDeleteProgressScope progressScope;
 
             internal void Run()
             {
                 int index = 0;
                 // If no folders were queued, the loop does not run, and only the close is posted.
-                double total = (double)this.progressScope.transactionScope.state.deleteImageDirPaths.Count;
+                double total = this.progressScope.transactionScope.state.deleteImageDirPaths.Count;
                 foreach (string deleteImageDirPath in this.progressScope.transactionScope.state.deleteImageDirPaths)
                 {
                     // progress is declared inside the loop, so each posted update keeps its own
                     // value. For 3 folders the bar shows 0, 33 and 66.
-                    int progress = (int)((double)index / total * 100.0);
+                    int progress = (int)(index / total * 100.0);
                     index++;
                     try
                     {
@@ -212,13 +201,12 @@ namespace BioTagger
                             this.progressScope.progress_form.BeginInvoke(new Action(() =>
                                                                        {
                                                                            this.progressScope.progress_form.progressBar1.Value = progress;
-                                                                           var label = this.progressScope.progress_form.progressLabel;
-                                                                           label.Text = progress.ToString() + " %";
+                                                                           this.progressScope.progress_form.progressLabel.Text = progress.ToString() + " %";
                                                                        }));
                         }
 
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                     }
                     // The existence check is repeated, because a folder may have gone between
@@ -234,7 +222,6 @@ namespace BioTagger
                 try
                 {
                     if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
                         Action action = this.progressScope.closeAction;
                         if (action == null)
                         {
@@ -242,11 +229,11 @@ namespace BioTagger
                             this.progressScope.closeAction = action;
                         }
 
-                        formProgressBar.BeginInvoke(action);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception1)
+                catch (Exception)
                 {
                 }
                 this.running = false;
@@ -257,20 +244,16 @@ namespace BioTagger
         {
             public FormDeleteLoggerData delete_form;
 
-            public FormDataset.LoggerDeleteTransactionScope transactionScope;
+            public LoggerDeleteTransactionScope transactionScope;
         }
 
         private sealed class LoggerDeleteProgressScope
         {
             public FormProgressBar progress_form;
 
-            public FormDataset.LoggerDeleteFormScope formScope;
+            public LoggerDeleteFormScope formScope;
 
             public Action closeAction;
-
-            public LoggerDeleteProgressScope()
-            {
-            }
 
             internal void CloseProgressForm()
             {
@@ -291,29 +274,24 @@ namespace BioTagger
             public List<string> fullLoggerTags;
             public List<string> deleteImageDirPaths;
             public FormDataset owner;
-
-            public LoggerDeleteState()
-            {
-            }
         }
 
         private sealed class LoggerDeleteProgressUpdate
         {
             public int progress;
-            public FormDataset.LoggerDeleteWorker worker;
+            public LoggerDeleteWorker worker;
             public Action updateAction;
             internal void UpdateProgress()
             {
                 this.worker.progressScope.progress_form.progressBar1.Value = this.progress;
-                int value = this.progress;
-                this.worker.progressScope.progress_form.progressLabel.Text = value.ToString() + " %";
+                this.worker.progressScope.progress_form.progressLabel.Text = this.progress.ToString() + " %";
             }
         }
 
         private sealed class LoggerDeleteTransactionScope
         {
             public SQLiteTransaction tra;
-            public FormDataset.LoggerDeleteState state;
+            public LoggerDeleteState state;
 
         }
 
@@ -324,11 +302,11 @@ namespace BioTagger
         private sealed class LoggerDeleteWorker
         {
             public bool running;
-            public FormDataset.LoggerDeleteProgressScope progressScope;
+            public LoggerDeleteProgressScope progressScope;
 
             internal void Run()
             {
-                double total = (double)this.progressScope.formScope.delete_form.SelectedLoggerIndices.Count;
+                double total = this.progressScope.formScope.delete_form.SelectedLoggerIndices.Count;
                 int progress = 0;
                 for (int i = 0; i < this.progressScope.formScope.delete_form.SelectedLoggerIndices.Count; i++)
                 {
@@ -340,16 +318,15 @@ namespace BioTagger
                                 this.progressScope.formScope.transactionScope.state.abort = true;
                                 break;
                             }
-                            progress = (int)((double)i / total * 100.0);
+                            progress = (int)(i / total * 100.0);
                                 this.progressScope.progress_form.progressBar1.BeginInvoke(new Action(() => {
                                     this.progressScope.progress_form.progressBar1.Value = progress;
-                                    var label = this.progressScope.progress_form.progressLabel;
-                                    label.Text = progress.ToString() + " %";
+                                    this.progressScope.progress_form.progressLabel.Text = progress.ToString() + " %";
                                     
                                 }));
                         }
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                     }
                     if (!this.progressScope.formScope.transactionScope.state.abort && this.progressScope.formScope.delete_form.SelectedLoggerIndices[i] != -1)
@@ -381,17 +358,16 @@ namespace BioTagger
                 try
                 {
                         if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
-                        Action p = this.progressScope.closeAction;
-                        if (p == null) {
-                            p = () => this.progressScope.progress_form.Close();
-                            this.progressScope.closeAction = p;
+                        Action action = this.progressScope.closeAction;
+                        if (action == null) {
+                            action = () => this.progressScope.progress_form.Close();
+                            this.progressScope.closeAction = action;
                         }
-                        formProgressBar.BeginInvoke(p);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception1)
+                catch (Exception)
                 {
                 }
                 this.running = false;
@@ -402,7 +378,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public FormDataset.LoggerDeleteTransactionScope transactionScope;
+            public LoggerDeleteTransactionScope transactionScope;
 
             public Action closeAction;
         }
@@ -413,15 +389,15 @@ namespace BioTagger
         private sealed class LoggerImageDeleteWorker
         {
             public bool running;
-            public FormDataset.LoggerImageDeleteProgressScope progressScope;
+            public LoggerImageDeleteProgressScope progressScope;
 
             internal void Run()
             {
                 int index = 0;
-                double total = (double)this.progressScope.transactionScope.state.deleteImageDirPaths.Count;
+                double total = this.progressScope.transactionScope.state.deleteImageDirPaths.Count;
                 foreach (string deleteImageDirPath in this.progressScope.transactionScope.state.deleteImageDirPaths)
                 {
-                    int progress = (int)((double)index / total * 100.0);
+                    int progress = (int)(index / total * 100.0);
                     index++;
                     try
                     {
@@ -429,13 +405,12 @@ namespace BioTagger
                             this.progressScope.progress_form.BeginInvoke(new Action(() =>
                                                                            {
                                                                                this.progressScope.progress_form.progressBar1.Value = progress;
-                                                                               var label = this.progressScope.progress_form.progressLabel;
-                                                                               label.Text = progress.ToString() + " %";
+                                                                               this.progressScope.progress_form.progressLabel.Text = progress.ToString() + " %";
                                                                            }));
                             }
 
                     }
-                    catch (Exception exception)
+                    catch (Exception)
                     {
                     }
                     if (Directory.Exists(deleteImageDirPath))
@@ -447,7 +422,6 @@ namespace BioTagger
                 try
                 {
                         if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
                         Action action = this.progressScope.closeAction;
                         if (action == null)
                         {
@@ -455,11 +429,11 @@ namespace BioTagger
                             this.progressScope.closeAction = action;
                         }
 
-                        formProgressBar.BeginInvoke(action);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception1)
+                catch (Exception)
                 {
                 }
                 this.running = false;
@@ -492,7 +466,7 @@ namespace BioTagger
         {
             public FormProgressBar progress_form;
 
-            public FormDataset.FeatureExportState state;
+            public FeatureExportState state;
 
             public Action updateAction;
 
@@ -506,7 +480,7 @@ namespace BioTagger
         private sealed class FeatureExportWorker
         {
             public bool running;
-            public FormDataset.FeatureExportProgressScope progressScope;
+            public FeatureExportProgressScope progressScope;
 
             internal void Run() {
                 for (int i = 0; i < this.progressScope.state.substrings.Length; i++) {
@@ -547,7 +521,7 @@ namespace BioTagger
                                         foreach (string columnName in (
                                             from r in Enumerable.Range(0, reader.FieldCount)
                                             select reader.GetName(r))
-                                            .ToList<string>())
+                                            .ToList())
                                         {
                                             if (columnName.Equals("logger_id"))
                                             {
@@ -571,7 +545,7 @@ namespace BioTagger
                                             {
                                                 try
                                                 {
-                                                    if ((this.progressScope.progress_form).IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
+                                                    if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
                                                         if (this.progressScope.progress_form.abort_transaction) {
                                                             this.progressScope.state.abort = true;
                                                             break;
@@ -579,29 +553,25 @@ namespace BioTagger
                                                         // count and total run across all feature tables, so
                                                         // the bar covers the whole export. For example, 250
                                                         // rows done out of 1000 shows 25 %.
-                                                        this.progressScope.state.progress = (int)((double)this.progressScope.state.count / this.progressScope.state.total * 100.0);
-                                                        ProgressBar progressBar1 = this.progressScope.progress_form.progressBar1;
-                                                        Action p = this.progressScope.updateAction;
-                                                        if (p == null) {
-                                                            p = () => {
+                                                        this.progressScope.state.progress = (int)(this.progressScope.state.count / this.progressScope.state.total * 100.0);
+                                                        Action action = this.progressScope.updateAction;
+                                                        if (action == null) {
+                                                            action = () => {
                                                                 this.progressScope.progress_form.progressBar1.Value = this.progressScope.state.progress;
-                                                                var label = this.progressScope.progress_form.progressLabel;
-                                                                var progress = this.progressScope.state.progress;
-                                                                label.Text = progress.ToString() + " %";
+                                                                this.progressScope.progress_form.progressLabel.Text = this.progressScope.state.progress.ToString() + " %";
 
                                                             };
-                                                            this.progressScope.updateAction = p;
+                                                            this.progressScope.updateAction = action;
                                                         }
-                                                        progressBar1.BeginInvoke(p);
+                                                        this.progressScope.progress_form.progressBar1.BeginInvoke(action);
                                                     }
 
                                                 }
-                                                catch (Exception exception)
+                                                catch (Exception)
                                                 {
                                                 }
                                             }
-                                            ulong currentCount = this.progressScope.state.count;
-                                            this.progressScope.state.count = currentCount + 1UL;
+                                            this.progressScope.state.count++;
                                             List<string> values = new List<string>();
                                             for (int j = 0; j < reader.FieldCount; j++)
                                             {
@@ -638,16 +608,15 @@ namespace BioTagger
                 try
                 {
                     if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
-                        Action p1 = this.progressScope.closeAction;
-                        if (p1 == null) {
-                            p1 = () => this.progressScope.progress_form.Close();
-                            this.progressScope.closeAction = p1;
+                        Action action = this.progressScope.closeAction;
+                        if (action == null) {
+                            action = () => this.progressScope.progress_form.Close();
+                            this.progressScope.closeAction = action;
                         }
-                        formProgressBar.BeginInvoke(p1);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
                 }
-                catch (Exception exception1)
+                catch (Exception)
                 {
                 }
                 this.running = false;
@@ -664,7 +633,7 @@ namespace BioTagger
         private sealed class RawDataExportProgressScope
         {
             public FormProgressBar progress_form;
-            public FormDataset.RawDataExportState state;
+            public RawDataExportState state;
             public Action closeAction;
             internal void CloseProgressForm()
             {
@@ -675,13 +644,12 @@ namespace BioTagger
         private sealed class RawDataExportProgressUpdate
         {
             public int progress;
-            public FormDataset.RawDataExportWorker worker;
+            public RawDataExportWorker worker;
             public Action updateAction;
             internal void UpdateProgress()
             {
                 this.worker.progressScope.progress_form.progressBar1.Value = this.progress;
-                int value = this.progress;
-                this.worker.progressScope.progress_form.progressLabel.Text = value.ToString() + " %";
+                this.worker.progressScope.progress_form.progressLabel.Text = this.progress.ToString() + " %";
             }
         }
 
@@ -691,7 +659,7 @@ namespace BioTagger
         private sealed class RawDataExportWorker
         {
             public bool running;
-            public FormDataset.RawDataExportProgressScope progressScope;
+            public RawDataExportProgressScope progressScope;
 
             internal void Run()
             {
@@ -711,7 +679,7 @@ namespace BioTagger
                                 {
                                     continue;
                                 }
-                                total = (double)countReader.GetInt32(countReader.GetOrdinal("count"));
+                                total = countReader.GetInt32(countReader.GetOrdinal("count"));
                             }
                         }
                     }
@@ -749,7 +717,7 @@ namespace BioTagger
                                 // One CSV per logger is written, named after the dataset, the
                                 // animal tag and the logger tag. An existing file with the same
                                 // name is overwritten.
-                                using (StreamWriter streamWriter = new StreamWriter(Path.Combine(this.progressScope.state.save_dir, string.Concat(new string[] { this.progressScope.state.owner.start_form.datasetName, "_raw_data_", animalTag, "_", loggerTag, ".csv"}))))
+                                using (StreamWriter streamWriter = new StreamWriter(Path.Combine(this.progressScope.state.save_dir, this.progressScope.state.owner.start_form.datasetName + "_raw_data_" + animalTag + "_" + loggerTag + ".csv")))
                                 {
                                     using (SQLiteCommand dataCommand = new SQLiteCommand("SELECT * FROM raw_data WHERE logger_id = @loggerId ORDER BY timestamp ASC", this.progressScope.state.owner.start_form.datasetConnection))
                                     {
@@ -764,7 +732,7 @@ namespace BioTagger
                                                 foreach (string columnName in (
                                                     from r in Enumerable.Range(0, dataReader.FieldCount)
                                                     select dataReader.GetName(r))
-                                                    .ToList<string>())
+                                                    .ToList())
                                                 {
                                                     columnNames.Add(columnName);
                                                 }
@@ -788,16 +756,15 @@ namespace BioTagger
                                                                     break;
                                                                 }
 
-                                                                progress = (int)((double)rowCount / total * 100.0);
+                                                                progress = (int)(rowCount / total * 100.0);
                                                                 this.progressScope.progress_form.progressBar1.BeginInvoke(new Action(() =>
                                                                 {
                                                                     this.progressScope.progress_form.progressBar1.Value = progress;
-                                                                    var label = this.progressScope.progress_form.progressLabel;
-                                                                    label.Text = progress.ToString() + " %";
+                                                                    this.progressScope.progress_form.progressLabel.Text = progress.ToString() + " %";
                                                                 }));
                                                             }
                                                         }
-                                                        catch (Exception exception)
+                                                        catch (Exception)
                                                         {
                                                         }
                                                     }
@@ -876,17 +843,16 @@ namespace BioTagger
                     try
                     {
                         if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                            FormProgressBar formProgressBar = this.progressScope.progress_form;
                             Action action = this.progressScope.closeAction;
                             if (action == null)
                             {
                                 action = () => this.progressScope.progress_form.Close();
                                 this.progressScope.closeAction = action;
                             }
-                            formProgressBar.BeginInvoke(action);
+                            this.progressScope.progress_form.BeginInvoke(action);
                         }
                     }
-                    catch (Exception exception1)
+                    catch (Exception)
                     {
                     }
                     this.running = false;
@@ -909,7 +875,7 @@ namespace BioTagger
         private sealed class LabelExportProgressScope
         {
             public FormProgressBar progress_form;
-            public FormDataset.LabelExportState state;
+            public LabelExportState state;
             public Action updateAction;
             public Action closeAction;
         }
@@ -920,7 +886,7 @@ namespace BioTagger
         private sealed class LabelExportWorker
         {
             public bool running;
-            public FormDataset.LabelExportProgressScope progressScope;
+            public LabelExportProgressScope progressScope;
             internal void Run()
             {
                 // The output is a single DataContainer root holding one labellist element per
@@ -951,31 +917,28 @@ namespace BioTagger
                                             {
                                                 // Progress is count / total × 100. For example, 30
                                                 // of 120 labels shows 25 %.
-                                                this.progressScope.state.progress = (int)((double)this.progressScope.state.count / this.progressScope.state.total * 100.0);
-                                                ProgressBar progressBar1 = this.progressScope.progress_form.progressBar1;
-                                                Action p = this.progressScope.updateAction;
-                                                if (p == null)
+                                                this.progressScope.state.progress = (int)(this.progressScope.state.count / this.progressScope.state.total * 100.0);
+                                                Action action = this.progressScope.updateAction;
+                                                if (action == null)
                                                 {
-                                                    p = () =>
+                                                    action = () =>
                                                     {
                                                         this.progressScope.progress_form.progressBar1.Value = this.progressScope.state.progress;
-                                                        var label = this.progressScope.progress_form.progressLabel;
-                                                        label.Text = this.progressScope.state.progress.ToString() + " %";
+                                                        this.progressScope.progress_form.progressLabel.Text = this.progressScope.state.progress.ToString() + " %";
                                                     };
-                                                    this.progressScope.updateAction = p;
+                                                    this.progressScope.updateAction = action;
                                                 }
-                                                progressBar1.BeginInvoke(p);
+                                                this.progressScope.progress_form.progressBar1.BeginInvoke(action);
                                             }
                                         }
 
                                     }
-                                    catch (Exception exception)
+                                    catch (Exception)
                                     {
                                     }
                                     // count is raised before the NULL check, so skipped rows still
                                     // move the progress forward.
-                                    int currentCount = this.progressScope.state.count;
-                                    this.progressScope.state.count = currentCount + 1;
+                                    this.progressScope.state.count++;
                                     // Rows with any NULL among the five fields are left out of the
                                     // XML entirely.
                                     if (reader.IsDBNull(reader.GetOrdinal("activity")) || reader.IsDBNull(reader.GetOrdinal("stt_timestamp")) || reader.IsDBNull(reader.GetOrdinal("stp_timestamp")) || reader.IsDBNull(reader.GetOrdinal("animal_tag")) || reader.IsDBNull(reader.GetOrdinal("source")))
@@ -1003,17 +966,16 @@ namespace BioTagger
                 try
                 {
                         if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
-                        Action p1 = this.progressScope.closeAction;
-                        if (p1 == null) {
-                            p1 = () => this.progressScope.progress_form.Close();
-                            this.progressScope.closeAction = p1;
+                        Action action = this.progressScope.closeAction;
+                        if (action == null) {
+                            action = () => this.progressScope.progress_form.Close();
+                            this.progressScope.closeAction = action;
                         }
-                        formProgressBar.BeginInvoke(p1);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception1)
+                catch (Exception)
                 {
                 }
                 this.running = false;
@@ -1033,7 +995,7 @@ namespace BioTagger
         private sealed class VacuumWorker
         {
             public bool running;
-            public FormDataset.VacuumProgressScope progressScope;
+            public VacuumProgressScope progressScope;
             internal void Run()
             {
                 using (SQLiteCommand command = this.progressScope.owner.start_form.datasetConnection.CreateCommand())
@@ -1046,19 +1008,18 @@ namespace BioTagger
                 }
                 try
                 {
-                    if ((this.progressScope.progress_form).IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
-                        FormProgressBar formProgressBar = this.progressScope.progress_form;
+                    if (this.progressScope.progress_form.IsHandleCreated && !this.progressScope.progress_form.IsDisposed) {
                         Action action = this.progressScope.closeAction;
                         if (action == null) {
                             action = () => this.progressScope.progress_form.Close();
                             this.progressScope.closeAction = action;
                         }
 
-                        formProgressBar.BeginInvoke(action);
+                        this.progressScope.progress_form.BeginInvoke(action);
                     }
 
                 }
-                catch (Exception exception)
+                catch (Exception)
                 {
                 }
                 this.running = false;

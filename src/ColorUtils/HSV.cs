@@ -30,8 +30,8 @@ namespace ColorUtils
         /// </summary>
         public HSV(Color rgb)
         {
-            double max = (double)Math.Max(Math.Max(rgb.R, rgb.G), rgb.B);
-            double min = (double)Math.Min(Math.Min(rgb.R, rgb.G), rgb.B);
+            double max = Math.Max(Math.Max(rgb.R, rgb.G), rgb.B);
+            double min = Math.Min(Math.Min(rgb.R, rgb.G), rgb.B);
 
             V = (int)max;
 
@@ -47,7 +47,7 @@ namespace ColorUtils
             {
                 // max is non-zero here, because max equal to min would include the all-zero
                 // colour.
-                S = (int)((max - min) * 255 / (double)max);
+                S = (int)((max - min) * 255 / max);
 
                 H = 0;
                 if (max == rgb.R)
@@ -113,9 +113,9 @@ namespace ColorUtils
             // h=90: hi=1, f=0.5.
             int hi = (int)Math.Floor(((h) / 60.0)) % 6;
             float f = h / 60f - hi;
-            float p = ((float)v / 255.0f) * (1 - ((float)s / 255.0f));
-            float q = ((float)v / 255.0f) * (1 - (f * ((float)s / 255.0f)));
-            float t = ((float)v / 255.0f) * (1 - ((1 - f)) * ((float)s / 255.0f));
+            float p = (v / 255.0f) * (1 - (s / 255.0f));
+            float q = (v / 255.0f) * (1 - (f * (s / 255.0f)));
+            float t = (v / 255.0f) * (1 - ((1 - f)) * (s / 255.0f));
 
             p *= 255;
             q *= 255;
@@ -123,7 +123,7 @@ namespace ColorUtils
 
             // p, q and t are clamped to 0..255 like v, so FromArgb does not throw on an
             // out-of-range S or V.
-            v = (int)Math.Max(0, Math.Min(255, v));
+            v = Math.Max(0, Math.Min(255, v));
 
             t = (float)Math.Max(0.0, Math.Min(255.0, t));
             p = (float)Math.Max(0.0, Math.Min(255.0, p));

@@ -86,10 +86,10 @@ namespace WindowsFormExtensions
 
                     // Switching the shown month raises MonthChanged only when the month actually
                     // differs.
-                    DateTime calendarDate1 = new DateTime(mSelectedDate.Year, mSelectedDate.Month, 1);
-                    if (calendarDate1 != mFirstDate) 
+                    DateTime selectedMonth = new DateTime(mSelectedDate.Year, mSelectedDate.Month, 1);
+                    if (selectedMonth != mFirstDate) 
                     {
-                        mFirstDate = calendarDate1;
+                        mFirstDate = selectedMonth;
                         MonthChanged?.Invoke(this, EventArgs.Empty);
                     }
                 }

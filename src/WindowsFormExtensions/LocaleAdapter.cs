@@ -24,25 +24,25 @@ namespace WindowsFormExtensions
 
                 // The limit of 2 keeps any further '=' inside the text. Likewise only the first
                 // '.' splits the key.
-                string[] result = line.Split(new char[] { '=' }, 2);
-                if(result.Length == 2)
+                string[] parts = line.Split(new char[] { '=' }, 2);
+                if(parts.Length == 2)
                 {
-                    Text = result[1];
+                    Text = parts[1];
 
-                    string[] result2 = result[0].Split(new char[] { '.' }, 2);
-                    if (result2.Length == 2)
+                    string[] names = parts[0].Split(new char[] { '.' }, 2);
+                    if (names.Length == 2)
                     {
-                        FormName = result2[0];
-                        ControlName = result2[1];
+                        FormName = names[0];
+                        ControlName = names[1];
                     }
                     else
                     {
-                        ControlName = result2[0];
+                        ControlName = names[0];
                     }
                 }
                 else
                 {
-                    Text = result[0];
+                    Text = parts[0];
                 }
             }
         }

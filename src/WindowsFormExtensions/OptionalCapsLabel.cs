@@ -50,19 +50,19 @@ namespace WindowsFormExtensions
         /// </summary>
         private void MakeClickable()
         {
-            int num = 0;
-            if (mMinimizeBox) { num++; }
-            if (mOptions != null) { num += mOptions.Length; }
+            int buttonCount = 0;
+            if (mMinimizeBox) { buttonCount++; }
+            if (mOptions != null) { buttonCount += mOptions.Length; }
 
             // mClickable must be null rather than empty, because the mouse handlers test for null
             // before indexing slot 0.
-            if (num == 0) { mClickable = null; }
-            else { mClickable = new Rectangle[num]; }
+            if (buttonCount == 0) { mClickable = null; }
+            else { mClickable = new Rectangle[buttonCount]; }
 
             int rw = this.ClientRectangle.Size.Width;
             int rh = this.ClientRectangle.Size.Height;
 
-            int i = num - 1;
+            int i = buttonCount - 1;
             int x = rw; // 右端から使う
             int y = this.ClientRectangle.Location.Y;
 
@@ -108,11 +108,11 @@ namespace WindowsFormExtensions
                     int btnXLeft = mClickable[i].X;
                     int btnXRight = btnXLeft + mClickable[i].Width;
                     int btnYTop = mClickable[i].Y;
-                    int btnYButtom = btnYTop + mClickable[i].Height;
+                    int btnYBottom = btnYTop + mClickable[i].Height;
 
                     // The right and bottom edges belong to the next button, so a shared border
                     // hits only one.
-                    if (btnXLeft <= e.X && e.X < btnXRight && btnYTop <= e.Y && e.Y < btnYButtom)
+                    if (btnXLeft <= e.X && e.X < btnXRight && btnYTop <= e.Y && e.Y < btnYBottom)
                     {
                         if (mMinimizeBox && i == mClickable.Length - 1)
                         {
