@@ -84,8 +84,8 @@ namespace BioTagger
                 using (var g = System.Drawing.Graphics.FromImage(bitmap))
                 {
 
-                    Single width = (Single)bitmap.Width;
-                    Single height = (Single)bitmap.Height;
+                    Single width = bitmap.Width;
+                    Single height = bitmap.Height;
                     Single fromX, toX, fromY, toY;
 
                     // 原点線
@@ -118,8 +118,8 @@ namespace BioTagger
                             continue;
                         }
 
-                        fromX = ((Single)width * DateTimeUtils.GetRateFromDateTime(preItem.dt, begin, end));
-                        toX = ((Single)width * DateTimeUtils.GetRateFromDateTime(item.dt, begin, end));
+                        fromX = (width * DateTimeUtils.GetRateFromDateTime(preItem.dt, begin, end));
+                        toX = (width * DateTimeUtils.GetRateFromDateTime(item.dt, begin, end));
 
                         // X
                         fromY = CalcY(preItem.x, maxValue, height);

@@ -47,8 +47,8 @@ namespace BioTagger
         public static DateTime Strip10Seconds(DateTime dt)
         {
             // The tens digit goes into the format, so 12:00:47 becomes 12:00:40.
-            Int32 utwenty = dt.Second / 10;
-            return DateTime.Parse(dt.ToString(String.Format("yyyy/MM/dd HH:mm:{0}0.000", utwenty)));
+            Int32 tens = dt.Second / 10;
+            return DateTime.Parse(dt.ToString(String.Format("yyyy/MM/dd HH:mm:{0}0.000", tens)));
         }
 
 

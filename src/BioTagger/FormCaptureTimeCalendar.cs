@@ -299,12 +299,12 @@ namespace BioTagger
             {
                 int w   = this.PanelTimeSelector.Width;
                 int h   = this.PanelTimeSelector.Height;
-                // Despite the name, this is the minute column. On the 480-pixel panel each column
-                // is 8 pixels, so e.X = 100 gives column 12.
-                int row = (int) ( e.X / ( w/(float)60 ) );
+                // The minute column. On the 480-pixel panel each column is 8 pixels, so e.X = 100
+                // gives column 12.
+                int minute = (int) ( e.X / ( w/(float)60 ) );
                 // Row times 60 plus the column. With 220/7 ≈ 31.4 pixels per row, e.Y = 70 gives
                 // row 2, so n = 2*60 + 12 = 132.
-                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + row;
+                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + minute;
 
                 this.mmDragStat.Start( n );
 
@@ -321,8 +321,8 @@ namespace BioTagger
             {
                 int w   = this.PanelTimeSelector.Width;
                 int h   = this.PanelTimeSelector.Height;
-                int row = (int) ( e.X / ( w/(float)60 ) );
-                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + row;
+                int minute = (int) ( e.X / ( w/(float)60 ) );
+                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + minute;
 
                 // Moving without a drag in progress only updates the hover time label.
                 if (this.mmDragStat.On)
@@ -346,8 +346,8 @@ namespace BioTagger
             {
                 int w   = this.PanelTimeSelector.Width;
                 int h   = this.PanelTimeSelector.Height;
-                int row = (int) ( e.X / ( w/(float)60 ) );
-                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + row;
+                int minute = (int) ( e.X / ( w/(float)60 ) );
+                int n   = (int) ( e.Y / ( h/(float)HOUR_COUNT ) )*60 + minute;
 
                 // The final position is applied before Finish so that the release point counts as
                 // the drag end.

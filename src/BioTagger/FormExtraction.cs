@@ -218,28 +218,28 @@ namespace BioTagger
                         // Only the first 2000 non-null rows, ordered by logger and then time, are
                         // scanned. This keeps the check quick, but the measured rate reflects only
                         // the start of the data.
-                        using (var sqlite_cmd3 = new SQLiteCommand("SELECT timestamp, acc_x "
+                        using (var rateCommand = new SQLiteCommand("SELECT timestamp, acc_x "
                                 + "FROM raw_data "
                                 + "WHERE acc_x IS NOT NULL "
                                 + "ORDER BY logger_id, timestamp ASC "
                                 + "LIMIT 2000", start_form.datasetConnection))
                         {
-                            using (SQLiteDataReader sqlite_datareader3 = sqlite_cmd3.ExecuteReader())
+                            using (SQLiteDataReader rateReader = rateCommand.ExecuteReader())
                             {
-                                if (sqlite_datareader3.HasRows)
+                                if (rateReader.HasRows)
                                 {
-                                    while (sqlite_datareader3.Read())
+                                    while (rateReader.Read())
                                     {
                                         // Rows with a null timestamp, a null acc_x or an acc_x of
                                         // exactly zero are skipped. They add nothing to any group,
                                         // so they do not lower the measured rate.
-                                        if (sqlite_datareader3.IsDBNull(sqlite_datareader3.GetOrdinal("timestamp")) ||
-                                            sqlite_datareader3.IsDBNull(sqlite_datareader3.GetOrdinal("acc_x")) ||
-                                            sqlite_datareader3.GetDouble(sqlite_datareader3.GetOrdinal("acc_x")) == 0)
+                                        if (rateReader.IsDBNull(rateReader.GetOrdinal("timestamp")) ||
+                                            rateReader.IsDBNull(rateReader.GetOrdinal("acc_x")) ||
+                                            rateReader.GetDouble(rateReader.GetOrdinal("acc_x")) == 0)
                                             continue;
 
                                         // parse timestamp
-                                        var datasetTimestamp = DateTimeUtils.UtcStringToUtcDatetime(sqlite_datareader3.GetString(sqlite_datareader3.GetOrdinal("timestamp")));
+                                        var datasetTimestamp = DateTimeUtils.UtcStringToUtcDatetime(rateReader.GetString(rateReader.GetOrdinal("timestamp")));
 
                                         // once a second has passed, start a new count
                                         if (prevDateTime != DateTime.MaxValue)

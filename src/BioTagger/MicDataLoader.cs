@@ -39,8 +39,8 @@ namespace BioTagger
                     HeatmapUtility heatmapRng = new HeatmapUtility(-25, 20);
                     HeatmapUtility heatmapDB = new HeatmapUtility(0, 100);
 
-                    Single width = (Single)bitmap.Width;
-                    Single height = (Single)bitmap.Height;
+                    Single width = bitmap.Width;
+                    Single height = bitmap.Height;
                     Single fromX, toX, fromY, toY;
 
                     // データポイント
@@ -56,8 +56,8 @@ namespace BioTagger
                         for (Int32 idx = 0; idx < item.values.Length; idx++)
                         {
                             Color color = idx != 12 ? heatmapRng.GetColor(item.values[idx]) : heatmapDB.GetColor(item.values[idx]);
-                            fromY = ((Single)idx / (Single)item.values.Length) * height;
-                            toY = ((Single)(idx + 1) / (Single)item.values.Length) * height;
+                            fromY = ((Single)idx / item.values.Length) * height;
+                            toY = ((Single)(idx + 1) / item.values.Length) * height;
                             using (SolidBrush brush = new SolidBrush(color))
                             {
                                 g.FillRectangle(brush, fromX, fromY, toX - fromX, toY - fromY);

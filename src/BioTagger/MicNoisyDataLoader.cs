@@ -41,8 +41,8 @@ namespace BioTagger
                 using (var g = System.Drawing.Graphics.FromImage(bitmap))
                 {
 
-                    Single width = (Single)bitmap.Width;
-                    Single height = (Single)bitmap.Height;
+                    Single width = bitmap.Width;
+                    Single height = bitmap.Height;
                     Single fromX, toX, fromY, toY;
 
                     // データポイント

@@ -31,7 +31,7 @@ namespace BioTagger
             {
                 using (var g = System.Drawing.Graphics.FromImage(bitmap))
                 {
-                    Single width = (Single)bitmap.Width;
+                    Single width = bitmap.Width;
                     Single x;
                     // The y value and the x - 5 below place the centre of the 10-pixel dot on the
                     // timestamp, at mid-height.

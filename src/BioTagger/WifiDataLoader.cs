@@ -33,22 +33,21 @@ namespace BioTagger
                 using (var g = System.Drawing.Graphics.FromImage(bitmap))
                 {
 
-                    Single width = (Single)bitmap.Width;
-                    Single height = (Single)bitmap.Height;
+                    Single width = bitmap.Width;
+                    Single height = bitmap.Height;
                     Single fromX, toX, y;
 
                     // データポイント
                     for (Int32 i = 0; i < lst.Length; i++)
                     {
                         WifiData item = (WifiData)lst[i];
-                        // Despite its name, itemPre is the next scan. It sets where this scan's
-                        // text box ends.
-                        WifiData itemPre = (i != lst.Length - 1) ? (WifiData)lst[i + 1] : null;
+                        // The next scan sets where this scan's text box ends.
+                        WifiData itemNext = (i != lst.Length - 1) ? (WifiData)lst[i + 1] : null;
 
                         fromX = width * DateTimeUtils.GetRateFromDateTime(item.dt, begin, end);
-                        if (itemPre != null)
+                        if (itemNext != null)
                         {
-                            toX = width * DateTimeUtils.GetRateFromDateTime(itemPre.dt, begin, end);
+                            toX = width * DateTimeUtils.GetRateFromDateTime(itemNext.dt, begin, end);
                         }
                         else
                         {

@@ -536,7 +536,7 @@ namespace BioTagger.BioTagger.utils
             int progressCount = 0;
             // Each logger gets an equal share of the progress bar; with 4 loggers that is 25 %
             // each. With no loggers the share is infinite, but the loop never runs.
-            float increment = 100f / (float)(loggerIdToAnimalTag.Keys.Count);
+            float increment = 100f / loggerIdToAnimalTag.Keys.Count;
 
             // abort is captured by the lambda. The worker sets it and ExtractFeatures reads it
             // after ShowDialog returns, so its final value is the one the worker left.
@@ -1712,7 +1712,7 @@ namespace BioTagger.BioTagger.utils
             {
                 temp_mean_diff += (data[RollingIndex(start_index + i, buffer_size)] - data[RollingIndex(start_index + i - 1, buffer_size)]);
             }
-            return temp_mean_diff / ((float)buffer_size - 1);
+            return temp_mean_diff / (buffer_size - 1);
         }
 
         /// <summary>
@@ -1788,7 +1788,7 @@ namespace BioTagger.BioTagger.utils
                 mean += data[i];
             }
 
-            return mean / (float)buffer_size;
+            return mean / buffer_size;
         }
 
 
@@ -1807,11 +1807,11 @@ namespace BioTagger.BioTagger.utils
             for (byte i = 0; i < buffer_size; ++i)
             {
                 last_mean = temp_mean;
-                temp_mean += (data[i] - temp_mean) / ((float)i + 1);
+                temp_mean += (data[i] - temp_mean) / (i + 1);
                 temp_var = temp_var + ((data[i] - temp_mean) * (data[i] - last_mean));
             }
 
-            return temp_var / ((float)buffer_size - 1);
+            return temp_var / (buffer_size - 1);
         }
 
         /// <summary>
@@ -1852,7 +1852,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data[i] * data[i]);
             }
 
-            return (float)(Math.Sqrt(temp_var / (float)buffer_size));
+            return (float)Math.Sqrt(temp_var / buffer_size);
         }
 
         /// <summary>
@@ -1875,7 +1875,7 @@ namespace BioTagger.BioTagger.utils
                 n = i;
                 window++;
                 delta = data[i] - mean;
-                delta_n = delta / (float)window;
+                delta_n = delta / window;
                 delta_n2 = delta_n * delta_n;
                 term1 = delta * delta_n * n;
                 mean += delta_n;
@@ -1887,7 +1887,7 @@ namespace BioTagger.BioTagger.utils
             if (M2 * M3 == 0)
                 return 0;
 
-            return (float)(((float)window * M4) / (M2 * M2));
+            return (window * M4) / (M2 * M2);
         }
 
         /// <summary>
@@ -2050,7 +2050,7 @@ namespace BioTagger.BioTagger.utils
         {
             float dlat = (latitude_buffer[index2] - latitude_buffer[index1]);
             float dlon = (longitude_buffer[index2] - longitude_buffer[index1]) * (float)(Math.Cos(DEG_TO_RAD * (latitude_buffer[index1])));
-            return (float)(DEG_LEN) * (float)(Math.Abs(dlon) + Math.Abs(dlat));
+            return DEG_LEN * (Math.Abs(dlon) + Math.Abs(dlat));
         }
 
         /// <summary>
@@ -2064,7 +2064,7 @@ namespace BioTagger.BioTagger.utils
             float dlat = latitude_buffer[index2] - latitude_buffer[index1];
             float dlon = (longitude_buffer[index2] - longitude_buffer[index1]) * (float)(Math.Cos(DEG_TO_RAD * (latitude_buffer[index1])));
 
-            return (float)(DEG_LEN) * (float)(Math.Sqrt(dlon * dlon + dlat * dlat));
+            return DEG_LEN * (float)Math.Sqrt(dlon * dlon + dlat * dlat);
         }
 
         /// <summary>
@@ -2078,7 +2078,7 @@ namespace BioTagger.BioTagger.utils
                 mean += ApproximateSpeed((byte)RollingIndex(start_index + i - 1, GPS_BUFFER_SIZE), (byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE));
             }
 
-            return mean / ((float)GPS_BUFFER_SIZE - 1f);
+            return mean / (GPS_BUFFER_SIZE - 1f);
         }
 
         /// <summary>
@@ -2092,7 +2092,7 @@ namespace BioTagger.BioTagger.utils
                 mean += MetersPerSecond((byte)RollingIndex(start_index + i - 1, GPS_BUFFER_SIZE), (byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE));
             }
 
-            return mean / ((float)GPS_BUFFER_SIZE - 1f);
+            return mean / (GPS_BUFFER_SIZE - 1f);
         }
 
         /// <summary>
@@ -2115,7 +2115,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data - temp_mean) * (data - last_mean);
             }
 
-            return temp_var / ((float)GPS_BUFFER_SIZE - 2f);
+            return temp_var / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2138,7 +2138,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data - temp_mean) * (data - last_mean);
             }
 
-            return temp_var / ((float)GPS_BUFFER_SIZE - 2f);
+            return temp_var / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2271,7 +2271,7 @@ namespace BioTagger.BioTagger.utils
                 mean_displacement += ManhattanDistance((byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE), (byte)start_index);
             }
 
-            return mean_displacement / ((float)GPS_BUFFER_SIZE - 1);
+            return mean_displacement / (GPS_BUFFER_SIZE - 1);
         }
 
         /// <summary>
@@ -2285,7 +2285,7 @@ namespace BioTagger.BioTagger.utils
                 mean_displacement += EuclideanDistance((byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE), (byte)start_index);
             }
 
-            return mean_displacement / ((float)GPS_BUFFER_SIZE - 1);
+            return mean_displacement / (GPS_BUFFER_SIZE - 1);
         }
 
         /// <summary>
@@ -2305,7 +2305,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data - temp_mean) * (data - last_mean);
             }
 
-            return temp_var / ((float)GPS_BUFFER_SIZE - 2f);
+            return temp_var / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2325,7 +2325,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data - temp_mean) * (data - last_mean);
             }
 
-            return temp_var / ((float)GPS_BUFFER_SIZE - 2f);
+            return temp_var / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2340,7 +2340,7 @@ namespace BioTagger.BioTagger.utils
                 mean_angle += ThreePointAngle((byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE), (byte)RollingIndex(start_index + i - 1, GPS_BUFFER_SIZE), (byte)RollingIndex(start_index + i - 2, GPS_BUFFER_SIZE));
             }
 
-            return mean_angle / ((float)GPS_BUFFER_SIZE - 2f);
+            return mean_angle / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2362,7 +2362,7 @@ namespace BioTagger.BioTagger.utils
                 temp_var += (data - temp_mean) * (data - last_mean);
             }
 
-            return temp_var / ((float)GPS_BUFFER_SIZE - 2f);
+            return temp_var / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
@@ -2377,7 +2377,7 @@ namespace BioTagger.BioTagger.utils
                 mean_angle += ThreePointAngle((byte)RollingIndex(start_index + GPS_BUFFER_SIZE - 1, GPS_BUFFER_SIZE), (byte)RollingIndex(start_index + i, GPS_BUFFER_SIZE), (byte)start_index);
             }
 
-            return mean_angle / ((float)GPS_BUFFER_SIZE - 2f);
+            return mean_angle / (GPS_BUFFER_SIZE - 2f);
         }
 
         /// <summary>
