@@ -332,7 +332,7 @@ namespace BioTagger
 
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
-                    XDocument xelem;
+                    XDocument document;
 
                     try
                     {
@@ -341,7 +341,7 @@ namespace BioTagger
                         XmlReaderSettings xmlSettings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
                         using (XmlReader xmlReader = XmlReader.Create(openFileDialog.FileName, xmlSettings))
                         {
-                            xelem = XDocument.Load(xmlReader);
+                            document = XDocument.Load(xmlReader);
                         }
                     }catch (XmlException)
                     {
@@ -355,7 +355,7 @@ namespace BioTagger
                     // This query is lazy. Count() and the foreach each re-run it over the loaded
                     // document.
                     var labels =
-                        from label in xelem.Descendants("labellist")
+                        from label in document.Descendants("labellist")
                         select new
                         {
                             Event = label.Element("eventtype").Value,
@@ -373,7 +373,7 @@ namespace BioTagger
                         this.Enabled = false;
                         progress_form.progressBar1.Value = 0;
                         progress_form.progressLabel.Text = "0 %";
-                        Thread thread1 = new Thread(() =>
+                        Thread importThread = new Thread(() =>
                         {
                             // The transaction is opened inside the worker thread. All reads,
                             // prompts and inserts for this import run in it and are committed or
@@ -459,7 +459,7 @@ namespace BioTagger
                                     // ones are not counted.
                                     totalLabels = 0;
 
-                                    ulong count2 = 0;
+                                    ulong labelsRead = 0;
                                     int progress = 0;
                                     // Tags and activities the user declined are remembered, so
                                     // each one is asked about only once per import.
@@ -483,7 +483,7 @@ namespace BioTagger
 
                                                 // For example, after 30 of 120 labels the progress
                                                 // is 25.
-                                                progress = (int)((count2 / total) * 100);
+                                                progress = (int)((labelsRead / total) * 100);
                                                 progress_form.progressBar1.BeginInvoke(new Action(() =>
                                                 {
                                                     progress_form.progressBar1.Value = progress;
@@ -492,7 +492,7 @@ namespace BioTagger
                                             }
                                         }
                                         catch (Exception) { }
-                                        count2++;
+                                        labelsRead++;
 
                                         // Once aborted, no further label is added, even if the
                                         // loop has not yet broken out.
@@ -668,7 +668,7 @@ namespace BioTagger
                             }
                         });
 
-                        thread1.Start();
+                        importThread.Start();
                         progress_form.StartPosition = FormStartPosition.CenterParent;
                         progress_form.ShowDialog();
                     }
