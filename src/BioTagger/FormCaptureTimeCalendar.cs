@@ -137,9 +137,9 @@ namespace BioTagger
         /// </summary>
         public void UpdateLabels()
         {
-            // Drawing is skipped while the centre hour is outside 3..MAX_CENTER_HOUR, because the
-            // grid would need hours outside 0..23.
-            if (3 <= this.mCenterHour && mCenterHour <= MAX_CENTER_HOUR)
+            // Drawing is skipped while the centre hour is outside MIN_CENTER_HOUR..MAX_CENTER_HOUR,
+            // because the grid would need hours outside 0..23.
+            if (MIN_CENTER_HOUR <= this.mCenterHour && mCenterHour <= MAX_CENTER_HOUR)
             {
                 this.DrawBackground();
                 this.DrawSelectRange();
@@ -180,16 +180,16 @@ namespace BioTagger
             // One wheel notch is a Delta of 120. Rolling up lowers the centre hour, which matches
             // the "↑" button.
             this.mCenterHour -= e.Delta/120;
-            if (this.mCenterHour < 3)
+            if (this.mCenterHour < MIN_CENTER_HOUR)
             {
-                this.mCenterHour = 3;
+                this.mCenterHour = MIN_CENTER_HOUR;
             }
             else if ( MAX_CENTER_HOUR < this.mCenterHour )
             {
                 this.mCenterHour = MAX_CENTER_HOUR;
             }
 
-            this.ButtonHourMinus.Enabled = !(this.mCenterHour == 3);
+            this.ButtonHourMinus.Enabled = !(this.mCenterHour == MIN_CENTER_HOUR);
             this.ButtonHourPlus.Enabled  = !(this.mCenterHour == MAX_CENTER_HOUR);
 
             this.UpdateLabels();
