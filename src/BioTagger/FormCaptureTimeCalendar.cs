@@ -695,7 +695,7 @@ namespace BioTagger
         {
             // The background is copied first so that the previous selection is erased before the
             // new one is painted.
-            this.PanelTimeSelector.CopyBackgroundToForeGround();
+            this.PanelTimeSelector.CopyBackgroundToForeground();
 
             lock (this.PanelTimeSelector.Foreground)
             {

@@ -258,7 +258,7 @@ namespace BioTagger
                 }
             }
             loader.Draw(canvas.Background, this.CaptureBegin, this.CaptureEnd);
-            canvas.CopyBackgroundToForeGround();
+            canvas.CopyBackgroundToForeground();
             lock (canvas.Foreground)
             {
                 using (Graphics g = Graphics.FromImage(canvas.Foreground))

@@ -137,7 +137,7 @@ namespace WindowsFormExtensions
             stringFormat.Alignment = StringAlignment.Center;
             stringFormat.LineAlignment = StringAlignment.Center;
 
-            // The lock is held while drawing, so CopyBackgroundToForeGround, which also locks this
+            // The lock is held while drawing, so CopyBackgroundToForeground, which also locks this
             // bitmap, cannot copy a half-drawn frame.
             lock (mBackground)
             {
@@ -213,7 +213,7 @@ namespace WindowsFormExtensions
 
             // Only the foreground buffer changes here; the screen updates on the next paint or
             // Draw.
-            CopyBackgroundToForeGround();
+            CopyBackgroundToForeground();
         }
 
         

@@ -57,7 +57,7 @@ namespace WindowsFormExtensions
             }
         }
 
-        public Bitmap CopyBackgroundToForeGround()
+        public Bitmap CopyBackgroundToForeground()
         {
             if (mForeground != null && mBackground != null)
             {
