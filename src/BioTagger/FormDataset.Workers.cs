@@ -334,19 +334,19 @@ namespace BioTagger
                         // A selected index of -1 is never passed on, and nothing more is done once
                         // an abort has been seen.
                         this.progressScope.formScope.transactionScope.state.owner.DeleteLogger(this.progressScope.formScope.transactionScope.state.fullLoggerIds[this.progressScope.formScope.delete_form.SelectedLoggerIndices[i]], this.progressScope.formScope.transactionScope.tra);
-                        string item = this.progressScope.formScope.transactionScope.state.fullAnimalTags[this.progressScope.formScope.delete_form.SelectedLoggerIndices[i]];
+                        string animalTag = this.progressScope.formScope.transactionScope.state.fullAnimalTags[this.progressScope.formScope.delete_form.SelectedLoggerIndices[i]];
                         // fullLoggerIds, fullAnimalTags and fullLoggerTags are parallel lists that
                         // share one index. The same selected index picks the logger id, its animal
                         // and its tag. animalToLogger must hold an entry for every animal tag, or
                         // the lookup throws.
-                        this.progressScope.formScope.transactionScope.state.animalToLogger[item].Remove(this.progressScope.formScope.transactionScope.state.fullLoggerTags[this.progressScope.formScope.delete_form.SelectedLoggerIndices[i]]);
+                        this.progressScope.formScope.transactionScope.state.animalToLogger[animalTag].Remove(this.progressScope.formScope.transactionScope.state.fullLoggerTags[this.progressScope.formScope.delete_form.SelectedLoggerIndices[i]]);
                         // When an animal's last logger is removed, the animal itself is deleted in
                         // the same transaction. Its image folder is queued so it can be removed
                         // after the database work.
-                        if (this.progressScope.formScope.transactionScope.state.animalToLogger[item].Count < 1)
+                        if (this.progressScope.formScope.transactionScope.state.animalToLogger[animalTag].Count < 1)
                         {
-                            this.progressScope.formScope.transactionScope.state.owner.DeleteAnimal(item, this.progressScope.formScope.transactionScope.tra);
-                            string imageDirPath = Path.Combine(this.progressScope.formScope.transactionScope.state.owner.videoDirectory, item);
+                            this.progressScope.formScope.transactionScope.state.owner.DeleteAnimal(animalTag, this.progressScope.formScope.transactionScope.tra);
+                            string imageDirPath = Path.Combine(this.progressScope.formScope.transactionScope.state.owner.videoDirectory, animalTag);
                             if (Directory.Exists(imageDirPath))
                             {
                                 this.progressScope.formScope.transactionScope.state.deleteImageDirPaths.Add(imageDirPath);
@@ -710,7 +710,7 @@ namespace BioTagger
                                 int loggerId = loggerReader.GetInt32(loggerReader.GetOrdinal("logger_id"));
                                 // Labels are loaded per animal, so all loggers of one animal share
                                 // the same label list.
-                                List<ADLLabel> aDLLabels = this.progressScope.state.owner.CreateLabelList(animalTag);
+                                List<ADLLabel> labels = this.progressScope.state.owner.CreateLabelList(animalTag);
                                 // The label cursor is reset for each logger file, because every
                                 // logger's rows are scanned from the earliest timestamp again.
                                 int labelIndex = 0;
@@ -800,7 +800,7 @@ namespace BioTagger
                                                     // [10:07–10:09] and a row at 10:06, the index moves
                                                     // past the first label, and the row is written with
                                                     // an empty activity.
-                                                    while (labelIndex < aDLLabels.Count - 1 && dateTime > aDLLabels[labelIndex].End)
+                                                    while (labelIndex < labels.Count - 1 && dateTime > labels[labelIndex].End)
                                                     {
                                                         labelIndex++;
                                                     }
@@ -810,17 +810,17 @@ namespace BioTagger
                                                     // inclusive. The loop stops as soon as a label
                                                     // starts after the timestamp. A row that no label
                                                     // covers gets an empty string.
-                                                    for (int j = labelIndex; j < aDLLabels.Count; j++)
+                                                    for (int j = labelIndex; j < labels.Count; j++)
                                                     {
-                                                        if (dateTime < aDLLabels[j].Begin)
+                                                        if (dateTime < labels[j].Begin)
                                                         {
                                                             break;
                                                         }
                                                         else
                                                         {
-                                                            if (dateTime >= aDLLabels[j].Begin && dateTime <= aDLLabels[j].End)
+                                                            if (dateTime >= labels[j].Begin && dateTime <= labels[j].End)
                                                             {
-                                                                activity = aDLLabels[j].Activity;
+                                                                activity = labels[j].Activity;
                                                                 break;
                                                             }
                                                         }
